@@ -83,10 +83,12 @@ public class OutputTests
         Assert.True(File.Exists(FullOutputRun.Folder + "Taikai.html"));
         JObject timeTable = FullOutputRun.Json("TimeTable.json");
         Assert.Equal(new[] { "20260509", "20260510" }, ((JObject)timeTable["TimeTableList"]).Properties().Select(p => p.Name).OrderBy(n => n));
+        Assert.All(timeTable["TimeTableList"].Children<JProperty>().SelectMany(day => day.Value.Children<JProperty>().SelectMany(shumoku => shumoku.Value.Children<JProperty>())),
+            filter => Assert.NotEmpty(filter.Value["TimeTable"]));
         var pages = timeTable["TimeTableList"].Children<JProperty>()
             .SelectMany(day => day.Value["Shumoku_a"]["Seibetsu_a"]["TimeTable"])
             .Select(row => ((string)row["LinkRound"]).Substring(2)).Distinct().ToList();
-        Assert.Equal(8, pages.Count);
+        Assert.Equal(12, pages.Count);
         var summaries = new[] { "timeraceshukei/TimeraceShukei", "konseishukei/KonseiShukei", "taikoushukei/TaikouShukei" };
         foreach (string summary in summaries)
         {
