@@ -227,7 +227,7 @@ namespace System.Data.SqlClient
             this.selectCommand = selectCommand;
         }
 
-        /// <summary>Loads the rows of the first result set into the table, adding its columns; returns the row count.</summary>
+        /// <summary>Loads the rows of the first result set into the (new, empty) table, adding its columns; returns the row count.</summary>
         public int Fill(DataTable dataTable)
         {
             using (var command = selectCommand.Build())
@@ -238,24 +238,16 @@ namespace System.Data.SqlClient
                     {
                         for (int i = 0; i < reader.FieldCount; i++)
                         {
-                            if (!dataTable.Columns.Contains(reader.GetName(i)))
-                            {
-                                dataTable.Columns.Add(reader.GetName(i), reader.GetFieldType(i));
-                            }
+                            dataTable.Columns.Add(reader.GetName(i), reader.GetFieldType(i));
                         }
                         int count = 0;
-                        dataTable.BeginLoadData();
                         while (reader.Read())
                         {
-                            DataRow row = dataTable.NewRow();
-                            for (int i = 0; i < reader.FieldCount; i++)
-                            {
-                                row[reader.GetName(i)] = reader.GetValue(i);
-                            }
-                            dataTable.Rows.Add(row);
+                            var values = new object[reader.FieldCount];
+                            reader.GetValues(values);
+                            dataTable.Rows.Add(values);
                             count++;
                         }
-                        dataTable.EndLoadData();
                         return count;
                     }
                 });
