@@ -186,7 +186,7 @@ namespace DRANERIO.DRANERIO.Module
                                     // Only a row whose TAIKAIFLG is 1 is taken, and the break
                                     // makes the first such row in the procedure's result order
                                     // win; later active rows are ignored.
-                                    if (dr["TAIKAIFLG"] != null && (int?)dr["TAIKAIFLG"] == 1)
+                                    if (dr["TAIKAIFLG"] != DBNull.Value && (int?)dr["TAIKAIFLG"] == 1)
                                     {
                                         // The tournament number is read as an int and stored as
                                         // its decimal text, so 12 becomes "12".

@@ -8,7 +8,7 @@ CREATE TABLE taikai (
     taikaino  integer PRIMARY KEY,
     taikaimei text    NOT NULL,
     kikan     text    NOT NULL,
-    taikaiflg integer NOT NULL              -- 1: 開催中
+    taikaiflg integer                       -- 1: 開催中
 );
 
 -- 印刷物コメント (COMMENTNO is what KonseiResult.RCOMMENT names; BUNRUI 2/3 hide a total)

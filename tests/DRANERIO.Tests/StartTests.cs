@@ -63,6 +63,22 @@ public class StartTests
     }
 
     [Fact]
+    public void Load_SkipsAMeetWhoseFlagIsNull()
+    {
+        Db.Execute("INSERT INTO taikai VALUES (1, '第1回大会', '2026年4月1日', NULL)");
+        string name = null;
+        try
+        {
+            Ui.MainWindow((form, dialogs) => name = Ui.Field<Label>(form, "lblTaikaiName").Text);
+        }
+        finally
+        {
+            Db.Execute("DELETE FROM taikai WHERE taikaino = 1");
+        }
+        Assert.Equal("第72回県陸上競技選手権大会", name);
+    }
+
+    [Fact]
     public void Load_WithoutTheConfigurationXml_LogsE0021_ShowsE0014AndCloses()
     {
         var log = new LogMark();
