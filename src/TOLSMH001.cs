@@ -881,15 +881,15 @@ namespace DRANERIO.DRANERIO
                             string strFilter = "Details = '" + drTimeraceShukeiRow["Details"].ToString() + "'";
                             DataRow[] drwTimeraceShukeiPre = dtbTimeraceShukeiPre.Select(strFilter);
 
-                            // A timerace detail is written when AutoOutput is "1", when its
-                            // Details value is new, or when its status is "集計済" and either the
-                            // previous status was not or the TimeraceShukei setting is "1". Once a
-                            // previous entry exists, rows in any other status are not written
-                            // here.
-                            if (string.Equals(ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "AutoOutput"), "1") ||
+                            // A timerace detail that has a link (none while 未集計 or 未確定) is
+                            // written when AutoOutput is "1", when its Details value is new, or
+                            // when its status is "集計済" and either the previous status was not or
+                            // the TimeraceShukei setting is "1". Once a previous entry exists,
+                            // rows in any other status are not written here.
+                            if (!string.IsNullOrEmpty(drTimeraceShukeiRow["Link"].ToString()) && (string.Equals(ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "AutoOutput"), "1") ||
                                 drwTimeraceShukeiPre.Length == 0 ||
                                (drwTimeraceShukeiPre.Length > 0 && string.Equals(drTimeraceShukeiRow["Status"].ToString(), "集計済") &&
-                                    (!string.Equals(drwTimeraceShukeiPre[0]["Status"].ToString(), "集計済") || string.Equals(ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "TimeraceShukei"), "1"))))
+                                    (!string.Equals(drwTimeraceShukeiPre[0]["Status"].ToString(), "集計済") || string.Equals(ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "TimeraceShukei"), "1")))))
                             {
                                 JsonTimeraceShukei.OutputResult(PTaikaiInfo, PCommentInfo, drTimeraceShukeiRow["Details"].ToString(), false);
                                 PLogOutput.OutputLog("「タイムレース集計詳細」\tタイムレース集計詳細を出力しました。" + drTimeraceShukeiRow["KyogiMei"].ToString() + "、" + drTimeraceShukeiRow["Details"].ToString());
@@ -943,11 +943,11 @@ namespace DRANERIO.DRANERIO
                             // These are the same rules as for timerace, using the KonseiShukei
                             // setting. In addition, a row in "集計中" is written on every cycle, so
                             // standings still being totalled keep refreshing.
-                            if (string.Equals(ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "AutoOutput"), "1") ||
+                            if (!string.IsNullOrEmpty(drKonseiShukeiRow["Link"].ToString()) && (string.Equals(ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "AutoOutput"), "1") ||
                                 drwKonseiShukeiPre.Length == 0 ||
                                (drwKonseiShukeiPre.Length > 0 && string.Equals(drKonseiShukeiRow["Status"].ToString(), "集計済") &&
                                     (!string.Equals(drwKonseiShukeiPre[0]["Status"].ToString(), "集計済") || string.Equals(ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "KonseiShukei"), "1"))) ||
-                                string.Equals(drKonseiShukeiRow["Status"].ToString(), "集計中"))
+                                string.Equals(drKonseiShukeiRow["Status"].ToString(), "集計中")))
                             {
                                 JsonKonseiShukei.OutputResult(PTaikaiInfo, PCommentInfo, drKonseiShukeiRow["Details"].ToString(), false);
                                 PLogOutput.OutputLog("「混成集計詳細」\t混成集計詳細を出力しました。" + drKonseiShukeiRow["KyogiMei"].ToString() + "、" + drKonseiShukeiRow["Details"].ToString());
@@ -998,11 +998,11 @@ namespace DRANERIO.DRANERIO
 
                             // These are the same rules as for konsei, using the TaikouShukei
                             // setting. A row in "集計中" is written on every cycle.
-                            if (string.Equals(ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "AutoOutput"), "1") ||
+                            if (!string.IsNullOrEmpty(drTaikouShukeiRow["Link"].ToString()) && (string.Equals(ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "AutoOutput"), "1") ||
                                 drwTaikouShukeiPre.Length == 0 ||
                                (drwTaikouShukeiPre.Length > 0 && string.Equals(drTaikouShukeiRow["Status"].ToString(), "集計済") &&
                                     (!string.Equals(drwTaikouShukeiPre[0]["Status"].ToString(), "集計済") || string.Equals(ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "TaikouShukei"), "1"))) ||
-                                string.Equals(drTaikouShukeiRow["Status"].ToString(), "集計中"))
+                                string.Equals(drTaikouShukeiRow["Status"].ToString(), "集計中")))
                             {
                                 JsonTaikouShukei.OutputResult(PTaikaiInfo, PCommentInfo, drTaikouShukeiRow["Details"].ToString(), false);
                                 PLogOutput.OutputLog("「対抗戦集計詳細」\t対抗戦集計詳細を出力しました。" + drTaikouShukeiRow["ShukeiMei"].ToString() + "、" + drTaikouShukeiRow["Details"].ToString());

@@ -305,11 +305,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 string[] comments = row_KonseiResult["COMMENTMEI"].ToString().Split((','));
                                 for (int lngComment = 0; lngComment < comments.Length; lngComment++)
                                 {
-                                    if (!htb_CommentSetsumei.ContainsKey(comments[lngComment]))
+                                    // A name missing from CommentInfo gets no explanation.
+                                    if (!htb_CommentSetsumei.ContainsKey(comments[lngComment]) && p_CommentInfo.GetHtbComment().ContainsKey(comments[lngComment]))
                                     {
-                                        // A name missing from CommentInfo stores null. The cast at
-                                        // line 633 then throws NullReferenceException while the
-                                        // legend is being built.
                                         htb_CommentSetsumei.Add(comments[lngComment], p_CommentInfo.GetHtbComment()[comments[lngComment]]);
                                     }
                                 }

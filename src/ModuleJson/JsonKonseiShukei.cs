@@ -80,7 +80,8 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         {
                             try
                             {
-                                // 詳細のHTML出力
+                                // 詳細のHTML出力 (none for an event without a link)
+                                if (!string.IsNullOrEmpty(row_KonseiShukeiList["Link"].ToString()))
                                 this.OutputResult(p_TaikaiInfo, p_CommentInfo, row_KonseiShukeiList["Details"].ToString(), p_bolForcedFlg);
 
                             }

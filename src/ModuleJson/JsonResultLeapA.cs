@@ -549,7 +549,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                                         // Only the two characters at positions 2 and 3 are
                                                         // kept. For example, an eight-character value
                                                         // "abcdefgh" gives "cd".
-                                                        if (strAppendInfo.Length > 2)
+                                                        if (strAppendInfo.Length > 3)
                                                         {
                                                             strAppendInfo = strAppendInfo.Substring(2, 2);
                                                         }
@@ -597,7 +597,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                                         string[] strComments = row2["RCOMMENT"].ToString().Split(',');
                                                         for (int j = 0; j < strComments.Length; j++)
                                                         {
-                                                            if (!(htbComentList.ContainsKey(strComments[j])))
+                                                            if (!(htbComentList.ContainsKey(strComments[j])) && p_CommentInfo.GetHtbComment().ContainsKey(strComments[j]))
                                                             {
                                                                 htbComentList.Add(strComments[j], p_CommentInfo.GetHtbComment()[strComments[j]]);
                                                             }

@@ -307,10 +307,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                                 {
                                                     strKyogishaAppend = dtRow["SEINEN"].ToString();
                                                     // Characters 3 to 4 of the birth value are taken,
-                                                    // which turns "2005" into "05". A value of exactly 3
-                                                    // characters throws ArgumentOutOfRangeException from
-                                                    // Substring.
-                                                    if (strKyogishaAppend.Length > 2) strKyogishaAppend = strKyogishaAppend.Substring(2, 2);
+                                                    // which turns "2005" into "05". A value of 3
+                                                    // characters or fewer is kept whole.
+                                                    if (strKyogishaAppend.Length > 3) strKyogishaAppend = strKyogishaAppend.Substring(2, 2);
                                                 }
                                                 else if (resultAppendInfo.Equals("2"))
                                                 {
@@ -333,12 +332,10 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                                     // 単位コメント
                                                     for (int intCommentIdx = 0; intCommentIdx < arrComment.Length; intCommentIdx++)
                                                     {
-                                                        if (!htbComment.ContainsKey(arrComment[intCommentIdx]))
+                                                        // A code missing from the comment master gets no
+                                                        // explanation.
+                                                        if (!htbComment.ContainsKey(arrComment[intCommentIdx]) && p_CommentInfo.GetHtbComment().ContainsKey(arrComment[intCommentIdx]))
                                                         {
-                                                            // A code missing from the comment master is stored
-                                                            // with a null value. The explanation loop later
-                                                            // casts that value and throws
-                                                            // NullReferenceException.
                                                             htbComment.Add(arrComment[intCommentIdx], p_CommentInfo.GetHtbComment()[arrComment[intCommentIdx]]);
                                                         }
                                                     }

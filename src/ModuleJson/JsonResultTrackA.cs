@@ -321,10 +321,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                     {
                                         strNenrei = dr2["SEINEN"].ToString();
                                         // SEINEN is cut to the two characters starting at index 2,
-                                        // for example "1998" becomes "98". A three-character value
-                                        // throws here, because Substring(2, 2) needs a length of
-                                        // at least 4.
-                                        if (strNenrei.Length > 2)
+                                        // for example "1998" becomes "98". A value of three
+                                        // characters or fewer is kept whole.
+                                        if (strNenrei.Length > 3)
                                         {
                                             strNenrei = strNenrei.Substring(2, 2);
                                         }
@@ -350,11 +349,11 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                     {
                                         // Each distinct comment code is collected once across all
                                         // heats and both sort flags. A code not found in
-                                        // CommentInfo is stored with a null value.
+                                        // CommentInfo is left out.
                                         string[] arrComents = dr2["RCOMMENT"].ToString().Split(',');
                                         for (int intCntComment = 0; intCntComment < arrComents.Length; intCntComment++)
                                         {
-                                            if (!htbComment.ContainsKey(arrComents[intCntComment]))
+                                            if (!htbComment.ContainsKey(arrComents[intCntComment]) && p_CommentInfo.GetHtbComment().ContainsKey(arrComents[intCntComment]))
                                             {
                                                 htbComment.Add(arrComents[intCntComment],
                                                     p_CommentInfo.GetHtbComment()[arrComents[intCntComment]]);
@@ -473,8 +472,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         if (!String.IsNullOrEmpty(strCommentSetsumei)) strCommentSetsumei += "、";
 
                         // Descriptions follow Hashtable key order, which is not the order the
-                        // comments appeared in. A code with a null entry throws
-                        // NullReferenceException here.
+                        // comments appeared in.
                         strCommentSetsumei += ((Hashtable)htbComment[strKeyCom])["CommentSetsumei"];
                     }
 

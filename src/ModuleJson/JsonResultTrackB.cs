@@ -294,7 +294,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                         String[] arrComment = row2["RCOMMENT"].ToString().Split(',');
                                         for (int k = 0; k < arrComment.Length; k++)
                                         {
-                                            if (!htbComment.ContainsKey(arrComment[k]))
+                                            if (!htbComment.ContainsKey(arrComment[k]) && p_CommentInfo.GetHtbComment().ContainsKey(arrComment[k]))
                                             {
                                                 htbComment.Add(arrComment[k], p_CommentInfo.GetHtbComment()[arrComment[k]]);
                                             }
@@ -322,9 +322,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                     }
                     htbJson.Add("ResultInfo", subTable);
 
-                    // The joined descriptions follow Hashtable order, as in the timed-race list. A
-                    // comment code unknown to CommentInfo makes the cast give null, and the
-                    // indexer then throws NullReferenceException.
+                    // The joined descriptions follow Hashtable order, as in the timed-race list.
                     String strTotalCommentSetsumei = "";
                     foreach (String strKey in htbComment.Keys)
                     {

@@ -54,15 +54,15 @@ namespace DRANERIO.DRANERIO.ModuleJson
 
 					var htbHeader = new Hashtable();
 					htbHeader["Jyuni"] = "順位";
-					// Methods 1 and 2 share the same affiliation heading; method 3 uses the region
-					// heading.
+					// Method 1 uses the affiliation heading; methods 2 and 3 show region names and
+					// use the region heading.
 					if (string.Equals(strRadio, "1"))
 					{
 						htbHeader["Shozoku"] = "所属";
 					}
 					else if (string.Equals(strRadio, "2"))
 					{
-						htbHeader["Shozoku"] = "所属";
+						htbHeader["Shozoku"] = "所属地";
 					}
 					else if (string.Equals(strRadio, "3"))
 					{

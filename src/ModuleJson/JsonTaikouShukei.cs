@@ -47,9 +47,11 @@ namespace DRANERIO.DRANERIO.ModuleJson
 						foreach (DataRow rowDetails in dtDetails.Rows)
 						{
 							// A failure in one contest's detail is logged and the rest still run;
-							// the error is raised only after the summary is written.
+							// the error is raised only after the summary is written. A contest
+							// without a link (未集計) gets no detail page.
 							try
 							{
+								if (!string.IsNullOrEmpty(rowDetails["Link"].ToString()))
 								OutputResult(p_TaikaiInfo, p_CommentInfo, rowDetails["Details"].ToString(), p_bolForcedFlg);
 							}
 							catch (Exception ex)

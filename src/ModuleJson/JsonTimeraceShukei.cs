@@ -57,9 +57,11 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         foreach (DataRow i_dtrShukei in dtbShukei.Rows)
                         {
                             // A failing event is logged and flagged, and the remaining events
-                            // still run. The method throws after the list has been written.
+                            // still run. The method throws after the list has been written. An
+                            // event without a link (未集計, 未確定) gets no detail page.
                             try
                             {
+                                if (!string.IsNullOrEmpty(i_dtrShukei["Link"].ToString()))
                                 this.OutputResult(p_TaikaiInfo, p_CommentInfo, i_dtrShukei["Details"].ToString(), p_bolForcedFlg);
 
                             }

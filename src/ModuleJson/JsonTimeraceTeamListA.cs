@@ -158,13 +158,13 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         dtbTimeRace.Rows.Add(dr);
 
                         // Collects each distinct comment code once across all rows; a code missing
-                        // from CommentInfo is stored with a null value.
+                        // from CommentInfo is left out.
                         if (!String.IsNullOrEmpty(row["RCOMMENT"].ToString()))
                         {
                             String[] arrComment = row["RCOMMENT"].ToString().Split(',');
                             for (int i = 0; i < arrComment.Length; i++)
                             {
-                                if (!htbComment.ContainsKey(arrComment[i]))
+                                if (!htbComment.ContainsKey(arrComment[i]) && p_CommentInfo.GetHtbComment().ContainsKey(arrComment[i]))
                                 {
                                     htbComment.Add(arrComment[i], p_CommentInfo.GetHtbComment()[arrComment[i]]);
                                 }
@@ -174,8 +174,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
 
                     // Joins the descriptions with "、". Hashtable order is not defined, so the
                     // order of the joined descriptions may not follow the order the codes first
-                    // appeared. A null entry for an unknown code makes the cast return null and
-                    // the indexer throw NullReferenceException.
+                    // appeared.
                     String strTotalCommentSetsumei = "";
                     foreach (String strKey in htbComment.Keys)
                     {

@@ -184,11 +184,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             string[] comments = row_TimeraceTeamListData["RCOMMENT"].ToString().Split((','));
                             for (int lngComment = 0; lngComment < comments.Length; lngComment++)
                             {
-                                if (!htb_CommentSetsumei.ContainsKey(comments[lngComment]))
+                                // A comment name missing from CommentInfo gets no explanation.
+                                if (!htb_CommentSetsumei.ContainsKey(comments[lngComment]) && p_CommentInfo.GetHtbComment().ContainsKey(comments[lngComment]))
                                 {
-                                    // A comment name missing from CommentInfo is stored as null.
-                                    // The legend loop then throws NullReferenceException when it
-                                    // casts that entry.
                                     htb_CommentSetsumei.Add(comments[lngComment], p_CommentInfo.GetHtbComment()[comments[lngComment]]);
                                 }
                             }

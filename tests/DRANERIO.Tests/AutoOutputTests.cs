@@ -69,7 +69,8 @@ public class AutoOutputTests
         Assert.Contains("2組 確定", heat);
         Assert.Contains("16:55.20", timerace);
         Assert.Contains("5.62", konsei);
-        var rewritten = after.Where(f => before[f.Key] != f.Value).Select(f => f.Key).OrderBy(f => f).ToList();
+        Assert.False(before.ContainsKey(Timerace));
+        var rewritten = after.Where(f => !before.ContainsKey(f.Key) || before[f.Key] != f.Value).Select(f => f.Key).OrderBy(f => f).ToList();
         Assert.Equal(new[] { Konsei, Heat, "TimeTable.json", Timerace, "timeraceshukei/TimeraceShukei.json" }.OrderBy(f => f), rewritten);
     }
 

@@ -127,6 +127,27 @@ public class OutputTests
     }
 
     [Fact]
+    public void FullOutput_TakesCommentCodesMissingFromTheMaster_AndThreeCharacterBirthYears()
+    {
+        List<string> messages;
+        Db.Execute("UPDATE kekka SET rcomment = 'XX' WHERE rcomment = ''; UPDATE timerace_kekka SET rcomment = 'XX' WHERE rcomment = '';"
+                 + "ALTER TABLE kekka ADD saved text; UPDATE kekka SET saved = seinen, seinen = substr(seinen, 2) WHERE length(seinen) = 4");
+        try
+        {
+            messages = RunFromMenu("tsmiAllOutput_Click", null);
+        }
+        finally
+        {
+            Db.Execute("UPDATE kekka SET rcomment = '' WHERE rcomment = 'XX'; UPDATE timerace_kekka SET rcomment = '' WHERE rcomment = 'XX';"
+                     + "UPDATE kekka SET seinen = saved WHERE saved IS NOT NULL; ALTER TABLE kekka DROP saved");
+        }
+        Assert.Equal(new[] { ComMessage.CNST_MSG_C0005, ComMessage.CNST_MSG_I0003 }, messages);
+        JObject heat = JObject.Parse(File.ReadAllText(ComFunc.GetPathSHtml() + "result/track/20260509_12-1-1-1-2-1-1-1_ResultTrackA.json"));
+        Assert.Equal("山田 太郎（998）", (string)heat["ResultInfo"]["1"][0]["ResultList"][0]["KyogishaMei"]);
+        Assert.DoesNotContain("XX", (string)heat["CommentSetsumei"]);
+    }
+
+    [Fact]
     public void FullOutput_Cancel_StopsWithI0004()
     {
         var messages = RunFromMenu("tsmiAllOutput_Click", output => Ui.Field<Button>(output, "btnCancel").PerformClick());

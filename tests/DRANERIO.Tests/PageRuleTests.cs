@@ -1,5 +1,6 @@
 extern alias app;
 
+using System.IO;
 using System.Linq;
 using app::DRANERIO.DRANERIO.Module;
 using Newtonsoft.Json.Linq;
@@ -126,6 +127,8 @@ public class PageRuleTests
         var taikou = FullOutputRun.Json("taikoushukei/TaikouShukei.json")["TaikouShukeiList"];
         Assert.Equal(new[] { "集計済", "未集計", "集計中", "集計済" }, taikou.Select(t => (string)t["Status"]));
         Assert.Equal(new[] { true, false, true, true }, taikou.Select(t => (string)t["Link"] != ""));
+        Assert.All(timerace.Concat(taikou).Where(t => (string)t["Link"] == ""),
+            t => Assert.Empty(Directory.GetFiles(FullOutputRun.Folder, t["Details"] + "_*", SearchOption.AllDirectories)));
     }
 
     [Fact]
