@@ -543,12 +543,13 @@ namespace DRANERIO.DRANERIO
         {
             try
             {
-                // This is called from the auto-output thread as well as the UI thread. Invoke is
-                // synchronous, so the worker waits until the label has been set.
+                // This is called from the auto-output thread as well as the UI thread. BeginInvoke
+                // does not wait for the label, so the worker goes on while the UI thread waits
+                // for it in the HTML copy.
                 if (this.InvokeRequired == true)
                 {
                     DelSetLblInformation Del = new DelSetLblInformation(this.SetLblInformation);
-                    this.Invoke(Del, p_strValue);
+                    this.BeginInvoke(Del, p_strValue);
                 }
                 else
                 {
@@ -713,10 +714,10 @@ namespace DRANERIO.DRANERIO
                             // time using KekkaFlg, Round and Kumi.
                             DataRow[] dsTimeTable = dsKomoku_a.Tables["TimeTable"].Select(null, "No ASC");
 
-                            // The previous snapshot must hold the same strKyogiKbn with Shumoku_a
-                            // and Seibetsu_a. If a level is missing, this line throws and the
-                            // per-cycle handler logs it.
-                            DataSet dsKomoku_a_Pri = (DataSet)((Hashtable)((Hashtable)((Hashtable)PTaikaiInfo.GetHtbTimeTable()["TimeTableList"])[strKyogiKbn])["Shumoku_a"])["Seibetsu_a"];
+                            // A strKyogiKbn that the previous snapshot lacks has no previous rows,
+                            // so each of its rows is written.
+                            Hashtable HtbTimeTableList_Pri = (Hashtable)PTaikaiInfo.GetHtbTimeTable()["TimeTableList"];
+                            DataSet dsKomoku_a_Pri = HtbTimeTableList_Pri.ContainsKey(strKyogiKbn) ? (DataSet)((Hashtable)((Hashtable)HtbTimeTableList_Pri[strKyogiKbn])["Shumoku_a"])["Seibetsu_a"] : null;
 
                             for (int i = 0; i < dsTimeTable.Length; i++)
                             {
@@ -803,7 +804,7 @@ namespace DRANERIO.DRANERIO
                                                         "' and Round = '" + drTimeTableRow["Round"].ToString() +
                                                         "' and Kumi = '" + drTimeTableRow["Kumi"].ToString() +
                                                         "'";
-                                DataRow[] dsTimeTable_Pri = dsKomoku_a_Pri.Tables["TimeTable"].Select(strFilter, "No ASC");
+                                DataRow[] dsTimeTable_Pri = dsKomoku_a_Pri == null ? new DataRow[0] : dsKomoku_a_Pri.Tables["TimeTable"].Select(strFilter, "No ASC");
                                 // A row is written in any of these cases: the AutoOutput setting
                                 // is "1" (every row, every cycle); the row has no match in the
                                 // previous snapshot; any of the six compared columns differs; Host
@@ -1095,8 +1096,12 @@ namespace DRANERIO.DRANERIO
                     catch (Exception ex)
                     {
                         // Any other failure in a cycle is logged, and the loop continues with a
-                        // new cycle without stopping the run.
+                        // new cycle after the interval without stopping the run.
                         PLogOutput.ErrorLog(ComMessage.CNST_MSG_E0015, ex);
+                        for (int i = 0; i < IntInterval && PCtsOutput.IsCancellationRequested == false; i++)
+                        {
+                            Thread.Sleep(1000);
+                        }
                     }
                 }
             }

@@ -75,6 +75,60 @@ public class AutoOutputTests
     }
 
     [Fact]
+    public void AutomaticOutput_WritesADayThatTheLastCycleDidNotHave()
+    {
+        var log = new LogMark();
+        string day2Page = ComFunc.GetPathSHtml() + "result/track/20260510_12-5-1-1-3-4-4-1_ResultTrackB.json";
+        Db.Execute("UPDATE nittei SET taikaino = 99 WHERE hiduke = '20260510'");
+        try
+        {
+            RunAfterFullOutput((form, dialogs, cycles) =>
+            {
+                File.Delete(day2Page);
+                Ui.Click(form, "btnAutoOutputStart_Click");
+                Ui.Pump(() => cycles.Count == 1);
+                Db.Execute("UPDATE nittei SET taikaino = 12 WHERE hiduke = '20260510'");
+                Ui.Pump(() => cycles.Count == 2, 30);
+                Ui.Click(form, "btnAutoOutputStop_Click");
+                Ui.Pump(() => Ui.Field<Button>(form, "btnAutoOutputStart").Enabled);
+            });
+        }
+        finally
+        {
+            Db.Execute("UPDATE nittei SET taikaino = 12 WHERE hiduke = '20260510'");
+        }
+        Assert.True(File.Exists(day2Page));
+        Assert.DoesNotContain(ComMessage.CNST_MSG_E0015, log.Added());
+    }
+
+    [Fact]
+    public void AutomaticOutput_AfterAFailedCycle_WaitsTheIntervalBeforeTheNext()
+    {
+        var log = new LogMark();
+        string condition = ComFunc.GetPathSHtml() + "condition/Condition.json";
+        RunAfterFullOutput((form, dialogs, cycles) =>
+        {
+            ComIni.SetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "Interval", "10");
+            File.Delete(condition);
+            Directory.CreateDirectory(condition);
+            try
+            {
+                Ui.Click(form, "btnAutoOutputStart_Click");
+                Ui.Pump(() => log.Added().Contains(ComMessage.CNST_MSG_E0015));
+                DateTime end = DateTime.Now.AddSeconds(5);
+                Ui.Pump(() => DateTime.Now > end);
+            }
+            finally
+            {
+                Ui.Click(form, "btnAutoOutputStop_Click");
+                Ui.Pump(() => Ui.Field<Button>(form, "btnAutoOutputStart").Enabled);
+                Directory.Delete(condition);
+            }
+        });
+        Assert.Equal(1, log.Added().Split(new[] { ComMessage.CNST_MSG_E0015 }, StringSplitOptions.None).Length - 1);
+    }
+
+    [Fact]
     public void Exit_DuringAutomaticOutput_EndsOnceTheLoopHasStopped()
     {
         var log = new LogMark();
