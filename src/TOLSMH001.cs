@@ -13,7 +13,7 @@ namespace DRANERIO.DRANERIO
 {
     public partial class TOLSMH001 : Form
     {
-        #region 列挙体
+        #region デリゲート型宣言
         private delegate void DelSetLblInformation(string p_strValue);
         #endregion
 
@@ -439,7 +439,6 @@ namespace DRANERIO.DRANERIO
             {
                 try
                 {
-                    // PLogOutput is passed by ref, so the dialog may replace the logger.
                     frmTOLSMH002.SetInitialize(ref PLogOutput);
                     frmTOLSMH002.ShowDialog();
                 }
@@ -471,8 +470,7 @@ namespace DRANERIO.DRANERIO
 
                         // 開始ボタン有効
                         btnAutoOutputStart.Enabled = true;
-                        // Start is enabled once the dialog closes, whatever its outcome. The
-                        // fields are passed by ref, so the dialog may replace them.
+                        // Start is enabled once the dialog closes, whatever its outcome.
                         btnAutoOutputStart.Image = global::DRANERIO.Properties.Resources.button_play_on;
                     }
                     catch (Exception ex)
@@ -580,9 +578,7 @@ namespace DRANERIO.DRANERIO
                 btnAutoOutputStart.Image = global::DRANERIO.Properties.Resources.button_play_off;
                 btnAutoOutputStop.Enabled = true;
                 btnAutoOutputStop.Image = global::DRANERIO.Properties.Resources.button_stop_on;
-                // Items[1] is the オプション menu, given the designer's order of ファイル, オプション, ヘルプ.
-                // Reordering the menu changes what this line disables.
-                mnsMenu.Items[1].Enabled = false;
+                tsmiOption.Enabled = false;
                 tsmiAllOutput.Enabled = false;
                 tsmiRekidaiOutput.Enabled = false;
                 tsmiSetting.Enabled = false;
@@ -632,7 +628,7 @@ namespace DRANERIO.DRANERIO
                 btnAutoOutputStop.Image = global::DRANERIO.Properties.Resources.button_stop_off;
                 btnAutoOutputStart.Enabled = true;
                 btnAutoOutputStart.Image = global::DRANERIO.Properties.Resources.button_play_on;
-                mnsMenu.Items[1].Enabled = true;
+                tsmiOption.Enabled = true;
                 tsmiAllOutput.Enabled = true;
                 tsmiRekidaiOutput.Enabled = true;
                 tsmiSetting.Enabled = true;
@@ -712,16 +708,16 @@ namespace DRANERIO.DRANERIO
                             DataSet dsKomoku_a = (DataSet)((Hashtable)((Hashtable)((Hashtable)HtbJsonWkTimeTable["TimeTableList"])[strKyogiKbn])["Shumoku_a"])["Seibetsu_a"];
                             // Rows are handled in No order. The snapshot is compared one row at a
                             // time using KekkaFlg, Round and Kumi.
-                            DataRow[] dsTimeTable = dsKomoku_a.Tables["TimeTable"].Select(null, "No ASC");
+                            DataRow[] drwTimeTable = dsKomoku_a.Tables["TimeTable"].Select(null, "No ASC");
 
                             // A strKyogiKbn that the previous snapshot lacks has no previous rows,
                             // so each of its rows is written.
                             Hashtable HtbTimeTableList_Pri = (Hashtable)PTaikaiInfo.GetHtbTimeTable()["TimeTableList"];
                             DataSet dsKomoku_a_Pri = HtbTimeTableList_Pri.ContainsKey(strKyogiKbn) ? (DataSet)((Hashtable)((Hashtable)HtbTimeTableList_Pri[strKyogiKbn])["Shumoku_a"])["Seibetsu_a"] : null;
 
-                            for (int i = 0; i < dsTimeTable.Length; i++)
+                            for (int i = 0; i < drwTimeTable.Length; i++)
                             {
-                                DataRow drTimeTableRow = dsTimeTable[i];
+                                DataRow drTimeTableRow = drwTimeTable[i];
 
                                 // KekkaFlg must split on '-' into at least five parts, because
                                 // parts 1 to 4 feed strKyokuKbn, strGroupCd, strCourtCd and
@@ -760,7 +756,7 @@ namespace DRANERIO.DRANERIO
                                 // only when Kumiwake is exactly "全済". A Kumi larger than the count
                                 // from KekkaFlg throws IndexOutOfRangeException.
                                 boolKumiwake[int.Parse(drTimeTableRow["Kumi"].ToString()) - 1] = string.Equals(drTimeTableRow["Kumiwake"].ToString(), "全済");
-                                HtbWkRoundKumiwake["roundKumiwake"] = (object)boolKumiwake;
+                                HtbWkRoundKumiwake["roundKumiwake"] = boolKumiwake;
                                 HtbRoundKumiwake[strKyokuKbn + "-" + strGroupCd + "-" + strCourtCd] = HtbWkRoundKumiwake;
                                 // The shared table is written back for every row, so later rows in
                                 // the same cycle see this row's state.
@@ -772,12 +768,12 @@ namespace DRANERIO.DRANERIO
                                 // entry. For example, group "2" tries 3, 4, 5 and 6 in turn. Only
                                 // that entry's allKumiwakeFlg is recalculated. It becomes true
                                 // when every element is true, which includes a zero-length array.
-                                for(int intRound = int.Parse(strGroupCd) + 1; intRound <= 6; intRound++)
+                                for(int intGroupCd = int.Parse(strGroupCd) + 1; intGroupCd <= 6; intGroupCd++)
                                 {
-                                    if (HtbRoundKumiwake.Contains(strKyokuKbn + "-" + intRound.ToString() + "-" + strCourtCd))
+                                    if (HtbRoundKumiwake.Contains(strKyokuKbn + "-" + intGroupCd.ToString() + "-" + strCourtCd))
                                     {
                                         bool boolKumiwakeFlg = true;
-                                        Hashtable HtbWkRoundKumiwake2 = (Hashtable)HtbRoundKumiwake[strKyokuKbn + "-" + intRound.ToString() + "-" + strCourtCd];
+                                        Hashtable HtbWkRoundKumiwake2 = (Hashtable)HtbRoundKumiwake[strKyokuKbn + "-" + intGroupCd.ToString() + "-" + strCourtCd];
                                         boolKumiwake = (bool[])HtbWkRoundKumiwake2["roundKumiwake"];
                                         for(int j = 0; j < boolKumiwake.Length; j++)
                                         {
@@ -794,7 +790,7 @@ namespace DRANERIO.DRANERIO
                                         {
                                             boolChangeFlg = true;
                                             HtbWkRoundKumiwake2["allKumiwakeFlg"] = boolKumiwakeFlg;
-                                            HtbRoundKumiwake[strKyokuKbn + "-" + intRound.ToString() + "-" + strCourtCd] = HtbWkRoundKumiwake2;
+                                            HtbRoundKumiwake[strKyokuKbn + "-" + intGroupCd.ToString() + "-" + strCourtCd] = HtbWkRoundKumiwake2;
                                         }
                                         break;
                                     }
@@ -804,7 +800,7 @@ namespace DRANERIO.DRANERIO
                                                         "' and Round = '" + drTimeTableRow["Round"].ToString() +
                                                         "' and Kumi = '" + drTimeTableRow["Kumi"].ToString() +
                                                         "'";
-                                DataRow[] dsTimeTable_Pri = dsKomoku_a_Pri == null ? new DataRow[0] : dsKomoku_a_Pri.Tables["TimeTable"].Select(strFilter, "No ASC");
+                                DataRow[] drwTimeTable_Pri = dsKomoku_a_Pri == null ? new DataRow[0] : dsKomoku_a_Pri.Tables["TimeTable"].Select(strFilter, "No ASC");
                                 // A row is written in any of these cases: the AutoOutput setting
                                 // is "1" (every row, every cycle); the row has no match in the
                                 // previous snapshot; any of the six compared columns differs; Host
@@ -813,14 +809,14 @@ namespace DRANERIO.DRANERIO
                                 // is not a change. Only the first previous row with the same
                                 // KekkaFlg, Round and Kumi is compared.
                                 if (string.Equals(ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "AutoOutput"), "1") ||
-                                    dsTimeTable_Pri.Length == 0 ||
-                                    (dsTimeTable_Pri.Length > 0 &&
-                                        (!object.Equals(drTimeTableRow["RollCall"], dsTimeTable_Pri[0]["RollCall"]) ||
-                                        !object.Equals(drTimeTableRow["KyogiKekka"], dsTimeTable_Pri[0]["KyogiKekka"]) ||
-                                        !object.Equals(drTimeTableRow["Kumiwake"], dsTimeTable_Pri[0]["Kumiwake"]) ||
-                                        !object.Equals(drTimeTableRow["KaishiJikan"], dsTimeTable_Pri[0]["KaishiJikan"]) ||
-                                        !object.Equals(drTimeTableRow["ShoushuJikan"], dsTimeTable_Pri[0]["ShoushuJikan"]) ||
-                                        !object.Equals(drTimeTableRow["KyogiBasho"], dsTimeTable_Pri[0]["KyogiBasho"])) ||
+                                    drwTimeTable_Pri.Length == 0 ||
+                                    (drwTimeTable_Pri.Length > 0 &&
+                                        (!object.Equals(drTimeTableRow["RollCall"], drwTimeTable_Pri[0]["RollCall"]) ||
+                                        !object.Equals(drTimeTableRow["KyogiKekka"], drwTimeTable_Pri[0]["KyogiKekka"]) ||
+                                        !object.Equals(drTimeTableRow["Kumiwake"], drwTimeTable_Pri[0]["Kumiwake"]) ||
+                                        !object.Equals(drTimeTableRow["KaishiJikan"], drwTimeTable_Pri[0]["KaishiJikan"]) ||
+                                        !object.Equals(drTimeTableRow["ShoushuJikan"], drwTimeTable_Pri[0]["ShoushuJikan"]) ||
+                                        !object.Equals(drTimeTableRow["KyogiBasho"], drwTimeTable_Pri[0]["KyogiBasho"])) ||
                                         (!string.IsNullOrEmpty(drTimeTableRow["Host"].ToString()) || boolChangeFlg == true)))
                                 {
                                     JsonTimeTable.OutputResult(PTaikaiInfo, PCommentInfo, strKyogiKbn, drTimeTableRow["KekkaFlg"].ToString(), drTimeTableRow["KyogiMei"].ToString(), drTimeTableRow["Round"].ToString(), drTimeTableRow["Chakudori"].ToString(), false);

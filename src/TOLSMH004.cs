@@ -13,7 +13,7 @@ namespace DRANERIO.DRANERIO
     /// </summary>
     public partial class TOLSMH004 : Form
     {
-        #region 列挙体
+        #region デリゲート型宣言
         private delegate void DelSetPgbOutput(int p_intProgress);
         private delegate void DelSetLblOutputFile(string p_strFileName);
         #endregion

@@ -40,14 +40,14 @@ namespace DRANERIO
                     Application.EnableVisualStyles();
                     Application.SetCompatibleTextRenderingDefault(false);
 
-                    DRANERIO.TOLSMH000 mainForm = new DRANERIO.TOLSMH000();
-                    mainForm.Show();
-                    mainForm.Refresh();
+                    DRANERIO.TOLSMH000 splashForm = new DRANERIO.TOLSMH000();
+                    splashForm.Show();
+                    splashForm.Refresh();
 
                     // Blocks the UI thread for three seconds before the message loop starts; the
                     // splash form shows only what the Refresh call painted.
                     System.Threading.Thread.Sleep(3000);
-                    mainForm.Close();
+                    splashForm.Close();
 
                     Application.Run(new DRANERIO.TOLSMH001());
                 }

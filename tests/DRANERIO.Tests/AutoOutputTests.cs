@@ -10,7 +10,7 @@ using app::DRANERIO.DRANERIO;
 using app::DRANERIO.DRANERIO.Module;
 using Xunit;
 
-/// <summary>Job 5 (automatic output), and job 8 during a run.</summary>
+/// <summary>Automatic output, and exit during a run.</summary>
 [Collection("program")]
 public class AutoOutputTests
 {
@@ -49,7 +49,7 @@ public class AutoOutputTests
                 Ui.Pump(() => Ui.Field<Button>(form, "btnAutoOutputStart").Enabled);
                 Assert.False(Ui.Field<Button>(form, "btnAutoOutputStop").Enabled);
                 Assert.True(Ui.Field<ToolStripMenuItem>(form, "tsmiAllOutput").Enabled);
-                Assert.True(Ui.Field<MenuStrip>(form, "mnsMenu").Items[1].Enabled);
+                Assert.True(Ui.Field<ToolStripMenuItem>(form, "tsmiOption").Enabled);
                 Assert.True(form.Enabled);
                 Assert.Equal("自動出力を停止", Ui.Field<Label>(form, "lblInformation").Text);
                 Assert.Equal(new[] { ComMessage.CNST_MSG_C0001, ComMessage.CNST_MSG_C0003 }, dialogs.Messages.Skip(2));

@@ -9,7 +9,7 @@ using app::DRANERIO.DRANERIO;
 using app::DRANERIO.DRANERIO.Module;
 using Xunit;
 
-/// <summary>Job 6 (settings) and job 7 (version).</summary>
+/// <summary>The settings and version dialogs.</summary>
 [Collection("program")]
 public class DialogTests
 {

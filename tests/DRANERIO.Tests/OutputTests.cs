@@ -10,7 +10,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>
-/// One full output (job 3) through the main window, as the menu runs it; what it wrote is kept in
+/// One full output through the main window, as the menu runs it; what it wrote is kept in
 /// FullOutput/ for the tests that read the pages.
 /// </summary>
 public sealed class FullOutputRun

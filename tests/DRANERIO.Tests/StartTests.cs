@@ -7,7 +7,7 @@ using app::DRANERIO.DRANERIO;
 using app::DRANERIO.DRANERIO.Module;
 using Xunit;
 
-/// <summary>Job 1 (start) and job 8 (exit).</summary>
+/// <summary>Start and exit.</summary>
 [Collection("program")]
 public class StartTests
 {
