@@ -190,9 +190,8 @@ namespace DRANERIO.DRANERIO.Module
                 // The non-greedy match removes each parenthesized part separately. For example,
                 // "100m(予選)(A)" becomes "100m". Full-width parentheses are not matched. A null
                 // name throws.
-                Regex _rjRegex = new Regex(@"\(.*?\)", RegexOptions.Singleline);
-                string _strReturn = _rjRegex.Replace(p_strKyogiMei, "");
-                return _strReturn;
+                Regex _regParenthesis = new Regex(@"\(.*?\)", RegexOptions.Singleline);
+                return _regParenthesis.Replace(p_strKyogiMei, "");
             }
             catch (Exception ex)
             {
@@ -488,10 +487,9 @@ namespace DRANERIO.DRANERIO.Module
             {
                 // The shtml root is the output folder plus syvoria/shtml/. OutputJson builds every
                 // path from this.
-                string _strPath = ComFunc.GetPathOutputHtml()
+                return ComFunc.GetPathOutputHtml()
                                 + ComDef.CNST_PATH_NANA21V
                                 + @"shtml/";
-                return _strPath;
             }
             catch (Exception ex)
             {

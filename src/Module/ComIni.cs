@@ -35,9 +35,9 @@ namespace DRANERIO.DRANERIO.Module
                 // 値を返す
                 return retVal.ToString();
             }
-            catch(Exception ex2)
+            catch(Exception ex)
             {
-                throw ex2;
+                throw ex;
             }
         }
 
@@ -59,9 +59,9 @@ namespace DRANERIO.DRANERIO.Module
                                           p_strValue,
                                           p_strIniFilePath);
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                throw ex1;
+                throw ex;
             }
         }
 

@@ -21,7 +21,7 @@ namespace DRANERIO.DRANERIO.Module
         public static readonly string CNST_MSG_E0003 = "自動出力は既に停止されています。";
 
         /// <summary>
-        /// 自動出力処理稼働中にメニュー制御部の下記菜単を選択した場合
+        /// 自動出力処理稼働中にメニュー制御部の下記メニューを選択した場合
         /// </summary>
         public static readonly string CNST_MSG_E0004 = "自動出力作動中は実行出来ません。\n" +
                                                        "自動出力を停止してから実行してください。";

@@ -41,11 +41,11 @@ namespace DRANERIO.DRANERIO.Module
             try
             {
                 // ログ出力設定
-                string _strOutputLog = ComIni.GetIniValue( ComDef.CNST_OPTION_SETTING_PATH,
+                string _strLogOutput = ComIni.GetIniValue( ComDef.CNST_OPTION_SETTING_PATH,
                                                            "Log",
                                                            "LogOutput"  );
                 // ログ出力あり
-                if (String.Equals(_strOutputLog, "1")) {
+                if (String.Equals(_strLogOutput, "1")) {
 
                     // システム日付取得
                     System.DateTime _datDatetime = System.DateTime.Now;
@@ -88,10 +88,10 @@ namespace DRANERIO.DRANERIO.Module
                     }
                 }
             }
-            catch(Exception ex2)
+            catch(Exception ex)
             {
                 // Rethrown so that the public wrappers decide how to report a logging failure.
-                throw ex2;
+                throw ex;
             }
         }
 

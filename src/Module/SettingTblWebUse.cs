@@ -170,10 +170,8 @@ namespace DRANERIO.DRANERIO.Module
                                 // ini, and the XML title is kept.
                                 if (_strData != null && !_strData.Equals("")) {
                                     // KYOUGIKAI.ini取得データ「会場名,会場名略称」
-                                    string _strSpritWord = _strData;
-
                                     // 会場名称が取れた場合「,」区切りで取り扱う
-                                    string[] _strSetData = _strSpritWord.Split(',');
+                                    string[] _strSetData = _strData.Split(',');
                                     // The ini value is "short name,full name". For example,
                                     // "A,Main Stadium" gives OUTPUTDISP A and the title Main
                                     // Stadium. A value with no comma is ignored.
@@ -234,18 +232,18 @@ namespace DRANERIO.DRANERIO.Module
                             try
                             {
                                 /* TBL_WEB_USE_ID */
-                                string ARY_TBL_WEB = "TBL_WEB_USE_ID";
+                                string _strTableName = "TBL_WEB_USE_ID";
 
                                 // INSERT文生成
                                 string _strIns
-                                    = "INSERT INTO " + ARY_TBL_WEB + "(TAGID,TAGNAME,TITLE,DEFINITIONTYPE) VALUES("
+                                    = "INSERT INTO " + _strTableName + "(TAGID,TAGNAME,TITLE,DEFINITIONTYPE) VALUES("
                                                      + "@TAGID,"
                                                      + "@TAGNAME,"
                                                      + "@TITLE,"
                                                      + "@DEFINITIONTYPE);";
                                 // UPDATE文生成
                                 string _strUpd
-                                     = " UPDATE " + ARY_TBL_WEB + " SET "
+                                     = " UPDATE " + _strTableName + " SET "
                                                   + " TAGNAME=@TAGNAME "
                                                   + " ,TITLE=@TITLE "
                                                   + " ,DEFINITIONTYPE=@DEFINITIONTYPE "
@@ -295,8 +293,8 @@ namespace DRANERIO.DRANERIO.Module
         /// </summary>
         private void SetSyvoriaWebMsg(
                         int p_intTagId,
-                        string p_strXmlCode,
-                        int p_intXmlId, 
+                        string p_strXmlId,
+                        int p_intXmlCode, 
                         string p_strTitle, 
                         string p_strOutput
                     )
@@ -332,10 +330,10 @@ namespace DRANERIO.DRANERIO.Module
                             try
                             {
                                 /* TBL_WEB_USE_MSG */
-                                string ARY_TBL_WEB = "TBL_WEB_USE_MSG";
+                                string _strTableName = "TBL_WEB_USE_MSG";
 
                                 string _strIns
-                                    = "INSERT INTO " + ARY_TBL_WEB + "(TAGID,XMLID,XMLCODE,TITLE,OUTPUTDISP) VALUES("
+                                    = "INSERT INTO " + _strTableName + "(TAGID,XMLID,XMLCODE,TITLE,OUTPUTDISP) VALUES("
                                                      + "@TAGID,"
                                                      + "@XMLID,"
                                                      + "@XMLCODE,"
@@ -343,7 +341,7 @@ namespace DRANERIO.DRANERIO.Module
                                                      + "@OUTPUTDISP);";
 
                                 string _strUpd
-                                     = " UPDATE " + ARY_TBL_WEB + " SET "
+                                     = " UPDATE " + _strTableName + " SET "
                                                   + " TITLE=@TITLE, OUTPUTDISP=@OUTPUTDISP "
                                                   + " WHERE "
                                                   + " TAGID=@TAGID"
@@ -353,10 +351,8 @@ namespace DRANERIO.DRANERIO.Module
                                                   + " XMLCODE=@XMLCODE";
 
                                 _cmCommand.Parameters.AddWithValue("@TAGID", p_intTagId);
-                                // The XML Id attribute goes into XMLID and the integer Code goes
-                                // into XMLCODE. The parameter names are the other way round.
-                                _cmCommand.Parameters.AddWithValue("@XMLID", p_strXmlCode ?? "");
-                                _cmCommand.Parameters.AddWithValue("@XMLCODE", p_intXmlId);
+                                _cmCommand.Parameters.AddWithValue("@XMLID", p_strXmlId ?? "");
+                                _cmCommand.Parameters.AddWithValue("@XMLCODE", p_intXmlCode);
                                 _cmCommand.Parameters.AddWithValue("@TITLE", p_strTitle ?? "");
                                 _cmCommand.Parameters.AddWithValue("@OUTPUTDISP", _objOutput);
 

@@ -98,18 +98,18 @@ namespace DRANERIO.DRANERIO.Module
             this.PHtbTimerace = p_PHtbTimerace;
         }
         /// <summary>
-        /// 高専制配置情報取得
+        /// 混成集計情報取得
         /// </summary>
-        /// <returns>高専制配置情報</returns>
+        /// <returns>混成集計情報</returns>
         public Hashtable GetHtbKonsei()
         {
             return this.PHtbKonsei;
         }
 
         /// <summary>
-        /// 高専制配置情報登録
+        /// 混成集計情報登録
         /// </summary>
-        /// <param name="p_PHtbKonsei">高専制配置情報</param>
+        /// <param name="p_PHtbKonsei">混成集計情報</param>
         public void SetHtbKonsei(Hashtable p_PHtbKonsei)
         {
             this.PHtbKonsei = p_PHtbKonsei;
@@ -161,7 +161,7 @@ namespace DRANERIO.DRANERIO.Module
                 // Stays false when the procedure returns no rows or none is marked active, and in
                 // that case the number, name and period keep whatever values they held before the
                 // call.
-                bool ReturnBool = false;
+                bool _bolReturn = false;
 
                 // DB接続
                 using (SqlConnection sqlCon = new SqlConnection(ComFunc.GetConnectionString()))
@@ -193,7 +193,7 @@ namespace DRANERIO.DRANERIO.Module
                                         PTaikaino = ((int)dr["TAIKAINO"]).ToString();
                                         PTaikaimei = (string)dr["TAIKAIMEI"];
                                         PKikan = (string)dr["KIKAN"];
-                                        ReturnBool = true;
+                                        _bolReturn = true;
                                         break;
                                     }
                                 }
@@ -201,7 +201,7 @@ namespace DRANERIO.DRANERIO.Module
                         }
                     }
                 }
-                return ReturnBool;
+                return _bolReturn;
             }
             catch (Exception e)
             {
