@@ -25,9 +25,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
 
         /// <summary>
         /// p_strKekkaFlg is a hyphen-separated key with at least eight parts. Part 1 is the event,
-        /// 2 the round, 3 the sub number, 4 the heat count, 5 the event kind, 6 and 7 the sub
-        /// kinds, and an optional part 8 is the second sub kind. With fewer than eight parts the
-        /// index reads below throw.
+        /// 2 the round, 3 the sub number, 4 the heat count, 5 the event kind, 6 the sub kind, 7
+        /// the record (rekidai) flag, and an optional part 8 is the second sub kind. With fewer
+        /// than eight parts the index reads below throw.
         /// </summary>
         public void OutputJson(
             TaikaiInfo p_TaikaiInfo,
@@ -37,7 +37,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
             string p_strKyogiMei,
             string p_strRound,
             string p_strChakudori,
-            Hashtable p_htbKumiShowshuJikan,
+            Hashtable p_htbKumiShoshuJikan,
             bool p_bolForcedFlg = false
             )
         {
@@ -66,7 +66,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         string strSubNo = strKekkaKeys[3];
                         string strSyumokuKubun = strKekkaKeys[5];
                         string strKumiCnt = strKekkaKeys[4];
-                        string strNyusenFlg = strKekkaKeys[7];
+                        string strRekidaiFlg = strKekkaKeys[7];
                         string strSubKbn1 = strKekkaKeys[6];
                         string strSubKbn2 = "0";
                         // The ninth part is optional. Without it the second sub kind is sent as
@@ -98,21 +98,21 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         mCommand.Parameters.AddWithValue("@SUBSYUMOKUKUBUN", strSubKbn1);
                         mCommand.Parameters.AddWithValue("@SUBKIROKUKUBUN", strSubKbn2);
 
-                        DataTable dtbRecovery = new DataTable();
+                        DataTable dtbTukaKiroku = new DataTable();
 
                         System.Data.SqlClient.SqlDataAdapter sda = new System.Data.SqlClient.SqlDataAdapter(mCommand);
-                        sda.Fill(dtbRecovery);
+                        sda.Fill(dtbTukaKiroku);
 
-                        if (dtbRecovery.Rows.Count > 0)
+                        if (dtbTukaKiroku.Rows.Count > 0)
                         {
 
                             string strSubTitle = p_strKyogiMei + " " + p_strRound;
 
                             // A pass mark of "0.000" means there is none. Only a real one is
                             // appended to the subtitle, e.g. "走高跳 決勝 通過記録 1.80".
-                            if (!(String.Equals(dtbRecovery.Rows[0]["TUKAKIROKU"].ToString(), "0.000")))
+                            if (!(String.Equals(dtbTukaKiroku.Rows[0]["TUKAKIROKU"].ToString(), "0.000")))
                             {
-                                strSubTitle = strSubTitle + " 通過記録 " + dtbRecovery.Rows[0]["KIROKU"].ToString();
+                                strSubTitle = strSubTitle + " 通過記録 " + dtbTukaKiroku.Rows[0]["KIROKU"].ToString();
                             }
 
 
@@ -185,12 +185,12 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         Hashtable htbComentList = new Hashtable();
 
                         // "2" and "1" are the sort kinds passed to the ranking query. Every heat
-                        // is queried once per kind, data order ("1") first and then header order
+                        // is queried once per kind, 内部確定優先 ("1") first and then 組状況優先
                         // ("2").
-                        string strSortKbnHeader = "2";
-                        string strSortKbnData = "1";
+                        string strSortKumiJokyo = "2";
+                        string strSortNaibuKakutei = "1";
 
-                        string[] strSorts = { strSortKbnData, strSortKbnHeader };
+                        string[] strSorts = { strSortNaibuKakutei, strSortKumiJokyo };
 
                         foreach (DataRow dtrCombo in dtbComboList.Rows)
                         {
@@ -245,7 +245,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 drwResultInfo["Status"] = intKumi + "組 " + strKumiStatus;
                                 // Call times are looked up by the heat number as a string. A
                                 // missing heat leaves only the label with nothing after it.
-                                drwResultInfo["ShoshuJikan"] = "招集完了時刻 " + p_htbKumiShowshuJikan[intKumi.ToString()];
+                                drwResultInfo["ShoshuJikan"] = "招集完了時刻 " + p_htbKumiShoshuJikan[intKumi.ToString()];
 
                                 Hashtable htbResultList = new Hashtable();
                                 // The row is added to the table before it is filled. The code
@@ -253,9 +253,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 // HeaderList, Sort), so the table always reflects the latest
                                 // values.
                                 drwResultInfo["ResultList"] = htbResultList;
-                                // The sort shown defaults to header order. It switches to data
-                                // order only when the heat's results are confirmed.
-                                drwResultInfo["Sort"] = strSortKbnHeader;
+                                // The sort shown defaults to 組状況優先 ("2"). It switches to
+                                // 内部確定優先 ("1") only when the heat's results are confirmed.
+                                drwResultInfo["Sort"] = strSortKumiJokyo;
 
                                 dtbResultInfo.Rows.Add(drwResultInfo);
 
@@ -327,7 +327,6 @@ namespace DRANERIO.DRANERIO.ModuleJson
 
                                         //記録ありフラグ
                                         int intHeaderCnt = 0;
-                                        string strHeaderFlg = "0";
 
                                         //デフォルトではfindfigを行わない。(SIG有無で決定)
                                         string strSigiFindFig = "0";
@@ -368,15 +367,11 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                             // same parameters apart from the sort kind.
                                             drwResultInfo["HeaderList"] = arrHeader;
                                             intHeaderCnt = dtbHeader.Rows.Count;
-
-                                            strHeaderFlg = "1";
                                         }
                                         else
                                         {
                                             drwResultInfo["HeaderList"] = null;
                                             intHeaderCnt = 0;
-
-                                            strHeaderFlg = "0";
                                         }
 
                                         //通常以外は常にfindfigを行う。
@@ -384,7 +379,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                         if (!(String.Equals(strComboKey, "0")))
                                         {
                                             // Any option other than "0" always asks the queries to
-                                            // search for signatures.
+                                            // search attempts (試技).
                                             strSigiFindFig = "1";
                                         }
 
@@ -422,7 +417,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                                 drwResults = dtbResult.Select();
 
                                                 //結果順表示の場合は、順位順でソート
-                                                drwResultInfo["Sort"] = strSortKbnData;
+                                                drwResultInfo["Sort"] = strSortNaibuKakutei;
                                             }
                                             else
                                             {
@@ -626,10 +621,10 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         }
                         htbJsonList.Add("CommentSetsumei", strComentSetsumei);
 
-                        // Finished flag "2" adds the list of events for the record (rekidai)
+                        // Record flag "2" adds the list of events for the record (rekidai)
                         // section. Any other value writes null, so the page can tell there is no
                         // list.
-                        if (String.Equals(strNyusenFlg, "2"))
+                        if (String.Equals(strRekidaiFlg, "2"))
                         {
 
                             //リザルトを取得

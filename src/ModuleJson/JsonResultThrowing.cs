@@ -32,13 +32,13 @@ namespace DRANERIO.DRANERIO.ModuleJson
         /// <param name="p_strKyogiMei">競技名</param>
         /// <param name="p_strRound">ラウンド名</param>
         /// <param name="p_strChakudori">着取記録</param>
-        /// <param name="p_htbKumiShowshuJikan">組別招集時間情報</param>
+        /// <param name="p_htbKumiShoshuJikan">組別招集時間情報</param>
         /// <param name="p_bolForcedFlg">強制出力フラグ</param>
-        public void OutputJson(TaikaiInfo p_TaikaiInfo, CommentInfo p_CommentInfo, string p_strKeyHiduke, string p_strKekkaFlg, string p_strKyogiMei, string p_strRound, string p_strChakudori, Hashtable p_htbKumiShowshuJikan, bool p_bolForcedFlg = false)
+        public void OutputJson(TaikaiInfo p_TaikaiInfo, CommentInfo p_CommentInfo, string p_strKeyHiduke, string p_strKekkaFlg, string p_strKyogiMei, string p_strRound, string p_strChakudori, Hashtable p_htbKumiShoshuJikan, bool p_bolForcedFlg = false)
         {
             try
             {
-                var JsonAttribute = new Hashtable();
+                var htbJsonList = new Hashtable();
                 try
                 {
                     // DB接続
@@ -56,21 +56,21 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         string strRoundNo = strKekkaKey[2];
                         string strSubNo = strKekkaKey[3];
                         string strKumiSu = strKekkaKey[4];  // 組数
-                        string strSUMOKUKUBUN = strKekkaKey[5];  // 種目区分
-                        string strSUBSYUMOKUKUBUN = strKekkaKey[6]; // サブ種目区分
+                        string strSyumokuKubun = strKekkaKey[5];  // 種目区分
+                        string strSubSyumokuKubun = strKekkaKey[6]; // サブ種目区分
                         string strRekidaiFlg = strKekkaKey[7];  // 歴代フラグ
-                        string strPresentFlg = "0";  // サブ記録区分
+                        string strSubKirokuKubun = "0";  // サブ記録区分
                         // The ninth field is optional. When it is absent the sub record class
                         // defaults to "0", so older eight-field keys still work.
-                        if (strKekkaKey.Length >= 9) strPresentFlg = strKekkaKey[8];
+                        if (strKekkaKey.Length >= 9) strSubKirokuKubun = strKekkaKey[8];
 
-                        JsonAttribute.Add("KyogiNo", strKyogiNo);
-                        JsonAttribute.Add("SubNo", strSubNo);
+                        htbJsonList.Add("KyogiNo", strKyogiNo);
+                        htbJsonList.Add("SubNo", strSubNo);
                         // The detail key ends with a trailing '-'. For meet "T01" and event "105"
                         // it is "T01-105-".
                         string strDetailKey = p_TaikaiInfo.GetPTaikaino() + "-" + strKyogiNo + "-";
-                        JsonAttribute.Add("DetailKey", strDetailKey);
-                        JsonAttribute.Add("Title", "結果一覧（" + ComFunc.FormatDate(p_strKeyHiduke) + "）");
+                        htbJsonList.Add("DetailKey", strDetailKey);
+                        htbJsonList.Add("Title", "結果一覧（" + ComFunc.FormatDate(p_strKeyHiduke) + "）");
 
                         // SELECT
                         using (SqlCommand cmm = cn.CreateCommand())
@@ -81,84 +81,84 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             cmm.Parameters.AddWithValue("@KYOGINO", strKyogiNo);
                             cmm.Parameters.AddWithValue("@ROUNDNO", strRoundNo);
                             cmm.Parameters.AddWithValue("@SUBNO", strSubNo);
-                            cmm.Parameters.AddWithValue("@SUBSYUMOKUKUBUN", strSUBSYUMOKUKUBUN);
-                            cmm.Parameters.AddWithValue("@SUBKIROKUKUBUN", strPresentFlg);
+                            cmm.Parameters.AddWithValue("@SUBSYUMOKUKUBUN", strSubSyumokuKubun);
+                            cmm.Parameters.AddWithValue("@SUBKIROKUKUBUN", strSubKirokuKubun);
 
-                            var dtbKyogi = new DataTable();
-                            var adpKyogi = new SqlDataAdapter(cmm);
-                            adpKyogi.Fill(dtbKyogi);
+                            var dtbTukaKiroku = new DataTable();
+                            var adpTukaKiroku = new SqlDataAdapter(cmm);
+                            adpTukaKiroku.Fill(dtbTukaKiroku);
 
-                            if (dtbKyogi.Rows.Count > 0)
+                            if (dtbTukaKiroku.Rows.Count > 0)
                             {
                                 string strTsuukaSub = p_strKyogiMei + ' ' + p_strRound;
                                 // The pass mark is appended only when TUKAKIROKU is not the
                                 // literal text "0.000". A zero written in any other form, such as
                                 // "0" or "0.00", would still be shown.
-                                if (dtbKyogi.Rows[0]["TUKAKIROKU"].ToString() != "0.000") strTsuukaSub += " 通過記録 " + dtbKyogi.Rows[0]["KIROKU"];
-                                JsonAttribute.Add("SubTitle", strTsuukaSub);
+                                if (dtbTukaKiroku.Rows[0]["TUKAKIROKU"].ToString() != "0.000") strTsuukaSub += " 通過記録 " + dtbTukaKiroku.Rows[0]["KIROKU"];
+                                htbJsonList.Add("SubTitle", strTsuukaSub);
                             }
                             else
                             {
                                 // With no pass-mark row, the subtitle keeps a trailing space after
                                 // the round name.
-                                JsonAttribute.Add("SubTitle", p_strKyogiMei + ' ' + p_strRound + ' ');
+                                htbJsonList.Add("SubTitle", p_strKyogiMei + ' ' + p_strRound + ' ');
                             }
 
                             // 得点が存在する場合は1:ある
-                            if (strSUMOKUKUBUN == "8")
+                            if (strSyumokuKubun == "8")
                             {
                                 // Section type "8" is the only one that gets a points column. The
                                 // same test later decides whether EXTEND3 is copied into each row.
-                                JsonAttribute.Add("TokutenFlg", "1");
+                                htbJsonList.Add("TokutenFlg", "1");
                             }
                             else
                             {
-                                JsonAttribute.Add("TokutenFlg", "0");
+                                htbJsonList.Add("TokutenFlg", "0");
                             }
 
                             // 欠場が存在する場合は1:ある
-                            if (strSUMOKUKUBUN != "8" && strRoundNo == "6")
+                            if (strSyumokuKubun != "8" && strRoundNo == "6")
                             {
-                                JsonAttribute.Add("KeshoFlg", "1");
+                                htbJsonList.Add("KeshoFlg", "1");
                             }
                             else
                             {
-                                JsonAttribute.Add("KeshoFlg", "0");
+                                htbJsonList.Add("KeshoFlg", "0");
                             }
 
                             // 単位コメント
                             Hashtable htbComment = new Hashtable();
 
                             // ソート展開用
-                            string strSortKumiOver = "2"; // 結果ステータスソート 組状況優先
-                            string strSortKumiOut = "1"; // 結果ステータスソート 内部確定優先
+                            string strSortKumiJokyo = "2"; // 結果ステータスソート 組状況優先
+                            string strSortNaibuKakutei = "1"; // 結果ステータスソート 内部確定優先
                             // Both sort orders are fetched for every heat, so each heat's
                             // ResultList holds two tables keyed "1" and "2". The Sort column
                             // records which one the page should show.
-                            string[] arrSortKind = { strSortKumiOut, strSortKumiOver };
+                            string[] arrSortKind = { strSortNaibuKakutei, strSortKumiJokyo };
 
-                            DataTable dtbResultList = new DataTable("ResultInfo");
-                            dtbResultList.Columns.Add("Status", typeof(String));
-                            dtbResultList.Columns.Add("ShoshuJikan", typeof(String));
-                            dtbResultList.Columns.Add("ResultList", typeof(Hashtable));
-                            dtbResultList.Columns.Add("Sort", typeof(String));
+                            DataTable dtbResultInfo = new DataTable("ResultInfo");
+                            dtbResultInfo.Columns.Add("Status", typeof(String));
+                            dtbResultInfo.Columns.Add("ShoshuJikan", typeof(String));
+                            dtbResultInfo.Columns.Add("ResultList", typeof(Hashtable));
+                            dtbResultInfo.Columns.Add("Sort", typeof(String));
 
                             // The heat count is parsed from the key on every pass. A non-numeric
                             // value throws FormatException, and "0" writes an empty ResultInfo
                             // table.
                             for (int intKumi = 1; intKumi <= int.Parse(strKumiSu); intKumi++)
                             {
-                                DataRow dr = dtbResultList.NewRow();
+                                DataRow dr = dtbResultInfo.NewRow();
                                 dr["Status"] = intKumi + "組 ";
                                 // A heat missing from the call-time table gives null, which
                                 // concatenates as an empty string, so only the label is left.
-                                dr["ShoshuJikan"] = "招集完了時刻 " + p_htbKumiShowshuJikan[intKumi.ToString()];
-                                Hashtable ResultList = new Hashtable();
-                                dr["ResultList"] = ResultList;
+                                dr["ShoshuJikan"] = "招集完了時刻 " + p_htbKumiShoshuJikan[intKumi.ToString()];
+                                Hashtable htbResultList = new Hashtable();
+                                dr["ResultList"] = htbResultList;
                                 // Each heat defaults to sort "2". It switches to "1" only when a
                                 // later query reports the heat as 確定.
-                                dr["Sort"] = strSortKumiOver;
-                                dtbResultList.Rows.Add(dr);
+                                dr["Sort"] = strSortKumiJokyo;
+                                dtbResultInfo.Rows.Add(dr);
 
                                 // ソート方式の数分ループ
                                 for (int intSortKind = 0; intSortKind < arrSortKind.Length; intSortKind++)
@@ -184,7 +184,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                     // The table is registered before it is filled. A heat with no
                                     // rows therefore still carries an empty table under that sort
                                     // key.
-                                    ResultList.Add(arrSortKind[intSortKind], dtbResult);
+                                    htbResultList.Add(arrSortKind[intSortKind], dtbResult);
 
                                     // SELECT
                                     using (SqlCommand cmmResult = cn.CreateCommand())
@@ -197,9 +197,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                         cmmResult.Parameters.AddWithValue("@SUBNO", strSubNo);
                                         cmmResult.Parameters.AddWithValue("@KUMINO", intKumi);
                                         cmmResult.Parameters.AddWithValue("@KYOGISYAFLG", "0");
-                                        cmmResult.Parameters.AddWithValue("@SYUMOKUKUBUN", strSUMOKUKUBUN);
-                                        cmmResult.Parameters.AddWithValue("@SUBSYUMOKUKUBUN", strSUBSYUMOKUKUBUN);
-                                        cmmResult.Parameters.AddWithValue("@SUBKIROKUKUBUN", strPresentFlg);
+                                        cmmResult.Parameters.AddWithValue("@SYUMOKUKUBUN", strSyumokuKubun);
+                                        cmmResult.Parameters.AddWithValue("@SUBSYUMOKUKUBUN", strSubSyumokuKubun);
+                                        cmmResult.Parameters.AddWithValue("@SUBKIROKUKUBUN", strSubKirokuKubun);
                                         cmmResult.Parameters.AddWithValue("@SORTFLG", arrSortKind[intSortKind]);
 
                                         var dtbResultWk = new DataTable();
@@ -223,7 +223,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                             if ("確定".Equals(strStatus))
                                             {
                                                 dra = dtbResultWk.Select();
-                                                dr["Sort"] = strSortKumiOut;
+                                                dr["Sort"] = strSortNaibuKakutei;
                                             }
                                             else if (string.IsNullOrEmpty(drKumi["JYUNI"].ToString()))
                                             {
@@ -241,7 +241,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                                 DataRow dtRow = dra[i];
 
                                                 string strTokuten = "";
-                                                if (strSUMOKUKUBUN == "8") strTokuten = dtRow["EXTEND3"].ToString();
+                                                if (strSyumokuKubun == "8") strTokuten = dtRow["EXTEND3"].ToString();
 
                                                 string strBiko = "";
 
@@ -303,8 +303,8 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                                 // The settings file is read once for every athlete
                                                 // row. Any value other than "1" or "2" adds nothing
                                                 // after the name.
-                                                string resultAppendInfo = ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "ResultAppendInfo");
-                                                if (resultAppendInfo.Equals("1"))
+                                                string strResultAppendInfo = ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "ResultAppendInfo");
+                                                if (strResultAppendInfo.Equals("1"))
                                                 {
                                                     strKyogishaAppend = dtRow["SEINEN"].ToString();
                                                     // Characters 3 to 4 of the birth value are taken,
@@ -312,7 +312,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                                     // characters or fewer is kept whole.
                                                     if (strKyogishaAppend.Length > 3) strKyogishaAppend = strKyogishaAppend.Substring(2, 2);
                                                 }
-                                                else if (resultAppendInfo.Equals("2"))
+                                                else if (strResultAppendInfo.Equals("2"))
                                                 {
                                                     strKyogishaAppend = dtRow["GAKUNEN"].ToString();
                                                 }
@@ -346,7 +346,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                     }
                                 }
                             }
-                            JsonAttribute.Add("ResultInfo", dtbResultList);
+                            htbJsonList.Add("ResultInfo", dtbResultInfo);
 
                             // コメント説明作成
                             string strCommentSetsumei = "";
@@ -357,7 +357,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 if (!string.IsNullOrEmpty(strCommentSetsumei)) strCommentSetsumei = strCommentSetsumei + "、";
                                 strCommentSetsumei = strCommentSetsumei + ((Hashtable)htbComment[key])["CommentSetsumei"];
                             }
-                            JsonAttribute.Add("CommentSetsumei", strCommentSetsumei);
+                            htbJsonList.Add("CommentSetsumei", strCommentSetsumei);
 
                             // 連結記録
                             if (strRekidaiFlg == "2")
@@ -375,26 +375,26 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                     var adp = new SqlDataAdapter(cmmRekida);
                                     adp.Fill(dtb);
 
-                                    DataTable dtbResultLIst = new DataTable("RekidaiKyogiList");
-                                    dtbResultLIst.Columns.Add("KyogiNo", typeof(String));
-                                    dtbResultLIst.Columns.Add("KyogiMei", typeof(String));
+                                    DataTable dtbRekidaiKyogiList = new DataTable("RekidaiKyogiList");
+                                    dtbRekidaiKyogiList.Columns.Add("KyogiNo", typeof(String));
+                                    dtbRekidaiKyogiList.Columns.Add("KyogiMei", typeof(String));
                                     // The table is added to the output before its rows are filled.
                                     // It is the same object, so the rows still appear in the JSON.
-                                    JsonAttribute.Add("RekidaiKyogiList", dtbResultLIst);
+                                    htbJsonList.Add("RekidaiKyogiList", dtbRekidaiKyogiList);
 
                                     foreach (DataRow dtRow3 in dtb.Rows)
                                     {
                                         string strHyojiKyogiMei = ComFunc.CutKyogiMei(dtRow3["KYOGIMEI"].ToString());
-                                        DataRow dr3 = dtbResultLIst.NewRow();
+                                        DataRow dr3 = dtbRekidaiKyogiList.NewRow();
                                         dr3["KyogiNo"] = dtRow3["KYOGINO"].ToString();
                                         dr3["KyogiMei"] = strHyojiKyogiMei;
-                                        dtbResultLIst.Rows.Add(dr3);
+                                        dtbRekidaiKyogiList.Rows.Add(dr3);
                                     }
                                 }
                             }
                             else
                             {
-                                JsonAttribute.Add("RekidaiKyogiList", null);
+                                htbJsonList.Add("RekidaiKyogiList", null);
                             }
                         }
                     }
@@ -413,11 +413,11 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         // The output file name is the date, then '_', then the full result key,
                         // then '_', then the suffix. The key keeps its '-' characters, for example
                         // "20240501_x-105-1-1-2-3-0-1_ResultThrowing.json".
-                        string strResultKekkaFlg = p_strKeyHiduke + '_' + p_strKekkaFlg + '_';
-                        ComFunc.OutputJson(JsonAttribute, strOutFilePath, strResultKekkaFlg + "ResultThrowing.json", p_bolForcedFlg);
+                        string strOutFileName = p_strKeyHiduke + '_' + p_strKekkaFlg + '_';
+                        ComFunc.OutputJson(htbJsonList, strOutFilePath, strOutFileName + "ResultThrowing.json", p_bolForcedFlg);
 
                         // htmlファイルも存在しなければ作成する
-                        ComFunc.FileCopy(ComDef.CNST_PATH_BASE_HTML + @"ResultThrowing/ResultThrowing.html", ComFunc.GetPathSHtml() + strOutFilePath + strResultKekkaFlg + "ResultThrowing.html", p_bolForcedFlg);
+                        ComFunc.FileCopy(ComDef.CNST_PATH_BASE_HTML + @"ResultThrowing/ResultThrowing.html", ComFunc.GetPathSHtml() + strOutFilePath + strOutFileName + "ResultThrowing.html", p_bolForcedFlg);
                     }
                     catch (Exception ex)
                     {

@@ -41,7 +41,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
         /// <param name="p_strKyogiMei">種目名</param>
         /// <param name="p_strRound">ラウンド名</param>
         /// <param name="p_strChakudori">着取組名</param>
-        /// <param name="p_htbKumiShowshuJikan">招集完了時刻</param>
+        /// <param name="p_htbKumiShoshuJikan">招集完了時刻</param>
         /// <param name="p_bolForcedFlg">強制出力フラグ</param>
         //==========================================================================
         public void OutputJson(
@@ -52,7 +52,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
             string p_strKyogiMei,
             string p_strRound,
             string p_strChakudori,
-            Hashtable p_htbKumiShowshuJikan,
+            Hashtable p_htbKumiShoshuJikan,
             Boolean p_bolForcedFlg = false)
         {
             // No logging or progress updates happen here; any failure reaches the caller.
@@ -76,17 +76,17 @@ namespace DRANERIO.DRANERIO.ModuleJson
                 string strSyumokuKubun = strKeys[5];
                 // 種目区分
                 string strSubSyumokuKubun = strKeys[6];
-                // 種目記録区分
-                string strSubKirokuKubun = strKeys[7];
+                // 歴代フラグ
+                string strRekidaiFlg = strKeys[7];
 
-                // 「キー詳細」
-                string strDetailKeys = "0";
-                // The key needs at least eight hyphen-separated parts (index 0 to 7); the detail
-                // part at index 8 is optional and defaults to "0". A shorter key throws
+                // サブ記録区分
+                string strSubKirokuKubun = "0";
+                // The key needs at least eight hyphen-separated parts (index 0 to 7); the sub
+                // record class at index 8 is optional and defaults to "0". A shorter key throws
                 // IndexOutOfRangeException above.
                 if (strKeys.Length >= 9)
                 {
-                    strDetailKeys = strKeys[8];
+                    strSubKirokuKubun = strKeys[8];
                 }
                 htbJsonParam.Add("KyogiNo", strKyogiNo);
                 htbJsonParam.Add("SubNo", strSubNo);
@@ -173,9 +173,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         // strKumiSu must parse as an integer or FormatException is thrown. With
                         // zero or a negative number no heat is queried, and the table for this
                         // flag stays empty.
-                        int intKumi = int.Parse(strKumiSu);
+                        int intKumiSu = int.Parse(strKumiSu);
                         // 組情報
-                        for (int cntKumi = 1; cntKumi <= intKumi; cntKumi++)
+                        for (int cntKumi = 1; cntKumi <= intKumiSu; cntKumi++)
                         {
                             // ==========================
                             // 組毎の結果リストを検索
@@ -191,15 +191,12 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             cmdDb.Parameters.AddWithValue("@KYOGISYAFLG", "0");
                             cmdDb.Parameters.AddWithValue("@SYUMOKUKUBUN", strSyumokuKubun);
                             cmdDb.Parameters.AddWithValue("@SUBSYUMOKUKUBUN", strSubSyumokuKubun);
-                            // The optional detail key is what is sent as @SUBKIROKUKUBUN, not
-                            // strSubKirokuKubun; strSubKirokuKubun only decides whether the
-                            // related events list is built.
-                            cmdDb.Parameters.AddWithValue("@SUBKIROKUKUBUN", strDetailKeys);
+                            cmdDb.Parameters.AddWithValue("@SUBKIROKUKUBUN", strSubKirokuKubun);
                             cmdDb.Parameters.AddWithValue("@SORTFLG", strSortFlg[i]);
 
                             DataTable dtbKumi = new DataTable();
-                            SqlDataAdapter adaper = new SqlDataAdapter(cmdDb);
-                            adaper.Fill(dtbKumi);
+                            SqlDataAdapter adapter = new SqlDataAdapter(cmdDb);
+                            adapter.Fill(dtbKumi);
 
                             // 結果状態の取得と並び順の設定
                             if (dtbKumi.Rows.Count > 0)
@@ -208,7 +205,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 DataRow dr = dtbKumi.Rows[0];
 
                                 // 結果状態の取得
-                                string strResult = ComFunc.GetKumiStatus(
+                                string strKumiStatus = ComFunc.GetKumiStatus(
                                     dr["KYOGIFLG"].ToString(),
                                     dr["KINOUFLG"].ToString(),
                                     dr["ROLLCALLFLG"].ToString(),
@@ -222,7 +219,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 // unconfirmed heat is sorted by lane only when its first row has
                                 // no place yet.
                                 if (string.Equals(
-                                strResult, "確定"))
+                                strKumiStatus, "確定"))
                                 {
                                     // データベース通りの並び
                                     dtRows = dtbKumi.Select();
@@ -245,11 +242,11 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 }
 
                                 DataRow newRow = dtb.NewRow();
-                                newRow["Status"] = cntKumi.ToString() + "組 " + strResult;
+                                newRow["Status"] = cntKumi.ToString() + "組 " + strKumiStatus;
                                 // The call-room completion time is looked up by the heat number as
                                 // a string, for example "3". If the key is missing, the Hashtable
                                 // gives null and the text ends after the label.
-                                newRow["ShoshuJikan"] = "招集完了時刻 " + p_htbKumiShowshuJikan[cntKumi.ToString()];
+                                newRow["ShoshuJikan"] = "招集完了時刻 " + p_htbKumiShoshuJikan[cntKumi.ToString()];
 
                                 dtb.Rows.Add(newRow);
 
@@ -274,13 +271,13 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 for (int intCntRow = 0; intCntRow < dtRows.Length; intCntRow++)
                                 {
                                     DataRow dr2 = dtRows[intCntRow];
-                                    string strTokutenNoData = "";
+                                    string strTokuten = "";
 
                                     // 得点の場合、個人戦得点
                                     if (string.Equals(strSyumokuKubun, "8"))
                                     {
                                         // 個人戦得点     
-                                        strTokutenNoData = dr2["EXTEND3"].ToString();
+                                        strTokuten = dr2["EXTEND3"].ToString();
                                     }
 
                                     // 2013/09/30 DNSの場合は文言変更
@@ -304,7 +301,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                     dr3["ShozokuMei"] = dr2["SYOZOKUMEI"].ToString();
                                     dr3["Kiroku"] = dr2["KIROKU"].ToString();
                                     dr3["Jyuni"] = dr2["JYUNI"].ToString();
-                                    dr3["Tokuten"] = strTokutenNoData;
+                                    dr3["Tokuten"] = strTokuten;
                                     dr3["Comment"] = dr2["RCOMMENT"].ToString();
                                     dr3["Tsuka"] = dr2["PLUS"].ToString();
                                     // 2013/09/10 リアクションタイム追加
@@ -395,8 +392,8 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                     }
 
                                     DataTable dtbLap = new DataTable();
-                                    SqlDataAdapter adaperLap = new SqlDataAdapter(cmdDbLap);
-                                    adaperLap.Fill(dtbLap);
+                                    SqlDataAdapter adapterLap = new SqlDataAdapter(cmdDbLap);
+                                    adapterLap.Fill(dtbLap);
 
                                     DataTable dtbResultLap = new DataTable("LapList");
                                     dtbResultLap.Columns.Add("Lap", typeof(string));
@@ -481,7 +478,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                     // ==========================
                     // 連携競技会リストの取得
                     // ==========================
-                    if (string.Equals(strSubKirokuKubun, "2"))
+                    if (string.Equals(strRekidaiFlg, "2"))
                     {
                         SqlCommand cmdDbRenkei = cnDb.CreateCommand();
                         cmdDbRenkei.CommandType = CommandType.StoredProcedure;
@@ -491,9 +488,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         cmdDbRenkei.Parameters.AddWithValue("@ROUNDNO", strRoundNo);
                         cmdDbRenkei.Parameters.AddWithValue("@SUBNO", strSubNo);
 
-                        SqlDataAdapter adaperRenkei = new SqlDataAdapter(cmdDbRenkei);
+                        SqlDataAdapter adapterRenkei = new SqlDataAdapter(cmdDbRenkei);
                         DataTable dtbRenkei = new DataTable();
-                        adaperRenkei.Fill(dtbRenkei);
+                        adapterRenkei.Fill(dtbRenkei);
                         DataTable dtb2Renkei = new DataTable("RekidaiKyogiList");
                         dtb2Renkei.Columns.Add("KyogiNo", typeof(string));
                         dtb2Renkei.Columns.Add("KyogiMei", typeof(string));

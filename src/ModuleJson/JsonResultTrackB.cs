@@ -24,7 +24,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
 
         /// <summary>
         /// p_strKekkaFlg is a '-'-separated key whose fields 1 to 7 are required and field 8 is
-        /// optional. p_htbKumiShowshuJikan maps a heat number as a string to its call-room
+        /// optional. p_htbKumiShoshuJikan maps a heat number as a string to its call-room
         /// completion time.
         /// </summary>
         public void OutputJson(
@@ -35,7 +35,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
             String p_strKyogiMei,
             String p_strRound,
             String p_strChakudori,
-            Hashtable p_htbKumiShowshuJikan,
+            Hashtable p_htbKumiShoshuJikan,
             Boolean p_bolForcedFlg = false)
         {
             String strDirPath;
@@ -89,8 +89,8 @@ namespace DRANERIO.DRANERIO.ModuleJson
                 }
                 else
                 {
-                    string str6Output = ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "ReactionTime");
-                    if (String.Equals(str6Output, "1"))
+                    string strReactionTime = ComIni.GetIniValue(ComDef.CNST_OPTION_SETTING_PATH, "Output", "ReactionTime");
+                    if (String.Equals(strReactionTime, "1"))
                     {
                         htbJson.Add("ReactionTimeDispFlg", "1");
                     }
@@ -108,24 +108,24 @@ namespace DRANERIO.DRANERIO.ModuleJson
                     // Each heat is queried twice, once per SORTFLG value, and the results are
                     // stored under "1" and "2" in ResultInfo. Both passes share htbComment, so
                     // comment codes are merged across them.
-                    String strSortFlgAll = "1";
-                    String strSortFlgJoshi = "2";
-                    String[] arrReactionTimeType = { strSortFlgAll, strSortFlgJoshi };
+                    String strSortNaibuKakutei = "1";
+                    String strSortKumiJokyo = "2";
+                    String[] arrSortFlg = { strSortNaibuKakutei, strSortKumiJokyo };
 
                     Hashtable htbComment = new Hashtable();
-                    Hashtable subTable = new Hashtable();
-                    for (int p = 0; p < arrReactionTimeType.Length; p++)
+                    Hashtable htbKumiInfo = new Hashtable();
+                    for (int p = 0; p < arrSortFlg.Length; p++)
                     {
                         DataTable dtbResultInfo = new DataTable("ResultInfo");
                         dtbResultInfo.Columns.Add("Status", typeof(String));
                         dtbResultInfo.Columns.Add("ShoshuJikan", typeof(String));
                         dtbResultInfo.Columns.Add("ResultList", typeof(DataTable));
                         dtbResultInfo.Columns.Add("TeamOrder", typeof(String));
-                        subTable.Add(arrReactionTimeType[p], dtbResultInfo);
+                        htbKumiInfo.Add(arrSortFlg[p], dtbResultInfo);
 
                         // Heats are numbered from 1 up to KumiSu. A non-numeric count throws
                         // FormatException, and zero gives empty ResultInfo tables.
-                        for (int i = int.Parse(strKumiSu), s = 1; s <= i; s++)
+                        for (int intKumiSu = int.Parse(strKumiSu), intKumi = 1; intKumi <= intKumiSu; intKumi++)
                         {
                             SqlCommand cm = cn.CreateCommand();
                             cm.CommandType = CommandType.StoredProcedure;
@@ -134,12 +134,12 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             cm.Parameters.AddWithValue("@KYOGINO", strKyogiNo);
                             cm.Parameters.AddWithValue("@ROUNDNO", strRoundNo);
                             cm.Parameters.AddWithValue("@SUBNO", strSubNo);
-                            cm.Parameters.AddWithValue("@KUMINO", s);
+                            cm.Parameters.AddWithValue("@KUMINO", intKumi);
                             cm.Parameters.AddWithValue("@KYOGISYAFLG", "1");
                             cm.Parameters.AddWithValue("@SYUMOKUKUBUN", strSyumokuKubun);
                             cm.Parameters.AddWithValue("@SUBSYUMOKUKUBUN", strSubSyumokuKubun);
                             cm.Parameters.AddWithValue("@SUBKIROKUKUBUN", strSubKirokuKubun);
-                            cm.Parameters.AddWithValue("@SORTFLG", arrReactionTimeType[p]);
+                            cm.Parameters.AddWithValue("@SORTFLG", arrSortFlg[p]);
 
                             DataTable dt = new DataTable();
                             SqlDataAdapter da = new SqlDataAdapter(cm);
@@ -178,10 +178,10 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 }
 
                                 DataRow drInfo = dtbResultInfo.NewRow();
-                                drInfo["Status"] = s + "組 " + strKumiStatus;
+                                drInfo["Status"] = intKumi + "組 " + strKumiStatus;
                                 // A heat with no entry in the call-time table still prints the
                                 // label, followed by an empty time.
-                                drInfo["ShoshuJikan"] = "招集完了時刻 " + p_htbKumiShowshuJikan[s.ToString()];
+                                drInfo["ShoshuJikan"] = "招集完了時刻 " + p_htbKumiShoshuJikan[intKumi.ToString()];
                                 drInfo["TeamOrder"] = "0";
                                 dtbResultInfo.Rows.Add(drInfo);
 
@@ -247,7 +247,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                         cm2.Parameters.AddWithValue("@KYOGINO", strKyogiNo);
                                         cm2.Parameters.AddWithValue("@SUBNO", strSubNo);
                                         cm2.Parameters.AddWithValue("@ROUNDNO", strRoundNo);
-                                        cm2.Parameters.AddWithValue("@KUMINO", s);
+                                        cm2.Parameters.AddWithValue("@KUMINO", intKumi);
                                         cm2.Parameters.AddWithValue("@LANE", row2["LANE"].ToString());
 
                                         DataTable dt2 = new DataTable();
@@ -320,7 +320,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             }
                         }
                     }
-                    htbJson.Add("ResultInfo", subTable);
+                    htbJson.Add("ResultInfo", htbKumiInfo);
 
                     // The joined descriptions follow Hashtable order, as in the timed-race list.
                     String strTotalCommentSetsumei = "";
