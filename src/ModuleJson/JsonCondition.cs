@@ -120,7 +120,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                     // ==============================
                     // コンディション日付の取得
                     // ==============================
-                    DataTable dtbDate = null;
+                    DataTable dtbConditionList = null;
                     SqlCommand cmdDb = cnDb.CreateCommand();
                     cmdDb.CommandType = CommandType.StoredProcedure;
                     cmdDb.CommandText = "ConditionCount";
@@ -144,14 +144,14 @@ namespace DRANERIO.DRANERIO.ModuleJson
                     // list. A date with no conditions still appears, with an empty list.
                     foreach (DataRow drDate in dtbRowDate.Rows)
                     {
-                        dtbDate = new DataTable("ConditionList");
-                        dtbDate.Columns.Add("Jikoku", typeof(string));
-                        dtbDate.Columns.Add("Tenki", typeof(string));
-                        dtbDate.Columns.Add("Kion", typeof(string));
-                        dtbDate.Columns.Add("Shitsudo", typeof(string));
-                        dtbDate.Columns.Add("Fusoku", typeof(string));
-                        dtbDate.Columns.Add("Fuko", typeof(string));
-                        dtbDate.Columns.Add("Basho", typeof(string));
+                        dtbConditionList = new DataTable("ConditionList");
+                        dtbConditionList.Columns.Add("Jikoku", typeof(string));
+                        dtbConditionList.Columns.Add("Tenki", typeof(string));
+                        dtbConditionList.Columns.Add("Kion", typeof(string));
+                        dtbConditionList.Columns.Add("Shitsudo", typeof(string));
+                        dtbConditionList.Columns.Add("Fusoku", typeof(string));
+                        dtbConditionList.Columns.Add("Fuko", typeof(string));
+                        dtbConditionList.Columns.Add("Basho", typeof(string));
 
                         drKaisaiHiduke = dtbKaisaiHiduke.NewRow();
                         // The row is added before its fields are set. This works because DataRow
@@ -162,7 +162,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         // objects, not converted to strings; a DBNull goes into the string column
                         // as a null value.
                         drKaisaiHiduke["Hizuke"] = drDate["HIDUKE"];
-                        drKaisaiHiduke["ConditionList"] = dtbDate;
+                        drKaisaiHiduke["ConditionList"] = dtbConditionList;
 
                         // ==========================
                         // 各日付のコンディション
@@ -175,23 +175,23 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         // type must match what ConditionList expects.
                         cmdDbBasho.Parameters.AddWithValue("@HIDUKE", drDate["HIDUKE"]);
 
-                        DataTable dtbBash = new DataTable();
+                        DataTable dtbBasho = new DataTable();
                         SqlDataAdapter adapterBasho = new SqlDataAdapter(cmdDbBasho);
-                        adapterBasho.Fill(dtbBash);
+                        adapterBasho.Fill(dtbBasho);
 
                         // 各日付のコンディションを追加
-                        foreach (DataRow drBasho in dtbBash.Rows)
+                        foreach (DataRow drBasho in dtbBasho.Rows)
                         {
-                            DataRow dr2 = dtbDate.NewRow();
-                            dr2["Jikoku"] = drBasho["JIKOKU"];
-                            dr2["Tenki"] = drBasho["TENKI"];
-                            dr2["Kion"] = drBasho["KION"];
-                            dr2["Shitsudo"] = drBasho["SITUDO"];
-                            dr2["Fusoku"] = drBasho["FUSOKU"];
-                            dr2["Fuko"] = drBasho["FUKO"];
-                            dr2["Basho"] = drBasho["BASYO"];
+                            DataRow drCondition = dtbConditionList.NewRow();
+                            drCondition["Jikoku"] = drBasho["JIKOKU"];
+                            drCondition["Tenki"] = drBasho["TENKI"];
+                            drCondition["Kion"] = drBasho["KION"];
+                            drCondition["Shitsudo"] = drBasho["SITUDO"];
+                            drCondition["Fusoku"] = drBasho["FUSOKU"];
+                            drCondition["Fuko"] = drBasho["FUKO"];
+                            drCondition["Basho"] = drBasho["BASYO"];
 
-                            dtbDate.Rows.Add(dr2);
+                            dtbConditionList.Rows.Add(drCondition);
                         }
                     }
                 }

@@ -40,13 +40,13 @@ namespace DRANERIO.DRANERIO.ModuleJson
             // joined explanation text for every comment used.
             try
             {
-                //出力用のHastable
+                //出力用のHashtable
                 Hashtable htbJson = new Hashtable();
 
-                //htbOutputJsonの作成
+                //htbJsonの作成
                 //詳細を"-"で分割し、第2要素を"KyogiNo"のキーの値とする。
                 //"SubNo"のキーの値は"0"とする。
-                string[] array_Details = p_strDetails.Split(('-'));
+                string[] array_Details = p_strDetails.Split('-');
                 // p_strDetails must contain at least one '-'. Otherwise this index throws and the
                 // event is reported as a failed detail.
                 string KyogiNo = array_Details[1];
@@ -91,7 +91,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
 
                         if (table_headerSyumoku.Rows.Count > 0)
                         {
-                            // The header order sets the column order. The loop at line 502 maps
+                            // The header order sets the column order. The loop over table_KonseiKobetu below maps
                             // each record to its cell by its position in this same table.
                             string[] arrayHeader = new string[table_headerSyumoku.Rows.Count];
 
@@ -231,7 +231,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             // the total stays empty.
                             if (!String.IsNullOrEmpty(row_KonseiResult["RCOMMENT"].ToString()))
                             {
-                                string[] arrRcomment = row_KonseiResult["RCOMMENT"].ToString().Split((','));
+                                string[] arrRcomment = row_KonseiResult["RCOMMENT"].ToString().Split(',');
 
                                 // SQLコマンドを作成
                                 SqlCommand cmDb_Comment = cnDb.CreateCommand();
@@ -302,7 +302,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             //キャッシュに追加する
                             if (!String.IsNullOrEmpty(row_KonseiResult["COMMENTMEI"].ToString()))
                             {
-                                string[] comments = row_KonseiResult["COMMENTMEI"].ToString().Split((','));
+                                string[] comments = row_KonseiResult["COMMENTMEI"].ToString().Split(',');
                                 for (int lngComment = 0; lngComment < comments.Length; lngComment++)
                                 {
                                     // A name missing from CommentInfo gets no explanation.
@@ -335,12 +335,12 @@ namespace DRANERIO.DRANERIO.ModuleJson
                 string strDir = "konseishukei/details/";
                 // File names come from the same Details string as the list link, for example
                 // "12-3_KonseiResult.json" and "12-3_KonseiResult.html".
-                string strFilePath = p_strDetails + "_";
-                Module.ComFunc.OutputJson(htbJson, strDir, strFilePath + "KonseiResult.json", p_bolForcedFlg);
+                string strFilePrefix = p_strDetails + "_";
+                Module.ComFunc.OutputJson(htbJson, strDir, strFilePrefix + "KonseiResult.json", p_bolForcedFlg);
 
                 // レイアウトファイルをコピー
                 Module.ComFunc.FileCopy(Module.ComDef.CNST_PATH_BASE_HTML + "KonseiShukei/KonseiResult.html",
-                                        Module.ComFunc.GetPathSHtml() + strDir + strFilePath + "KonseiResult.html", p_bolForcedFlg);
+                                        Module.ComFunc.GetPathSHtml() + strDir + strFilePrefix + "KonseiResult.html", p_bolForcedFlg);
             }
             catch (Exception exc)
             {

@@ -56,7 +56,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
 
                 // Set when any detail page failed. It is checked only after the list output, so a
                 // detail failure still lets the list be written before the method throws.
-                bool bolRetBool = false;
+                bool bolDetailErr = false;
 
                 //1回のみ
                 for (int index = 0; index < 1; index++)
@@ -88,7 +88,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             catch (Exception exc)
                             {
                                 this.PLogOutput.ErrorLog("「混成集計」\t詳細エラー有[" + row_KonseiShukeiList["Details"].ToString() + "]", exc);
-                                bolRetBool = true;
+                                bolDetailErr = true;
                             }
 
                             // Cancellation is checked only between events, so the detail currently
@@ -99,7 +99,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             }
                         }
 
-                        if (!bolRetBool)
+                        if (!bolDetailErr)
                         {
                             this.PLogOutput.OutputLog("「混成集計」\t詳細エラー無");
                         }
@@ -154,7 +154,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
 
                 // Reached only when no cancellation happened or the loop ran to completion; the
                 // list output has already been attempted.
-                if (bolRetBool)
+                if (bolDetailErr)
                 {
                     throw new Exception("詳細出力時にエラーがありました。");
                 }
@@ -228,8 +228,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         // Example: meet 12 and event 3 give "12-3". This value also names the
                         // detail page "./details/12-3_KonseiResult.html".
                         string Details = p_TaikaiInfo.GetPTaikaino() + "-" + row_KonseiKyogi["KYOGINO"].ToString();
-                        string Link = "";
-                        Link = "./details/" + Details + "_KonseiResult.html";
+                        string Link = "./details/" + Details + "_KonseiResult.html";
                         string Status = "";
 
                         // These two flags together decide Status. Kanryou means some discipline

@@ -58,16 +58,16 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         objAdapter.Fill(dtb);
 
                         DataTable dtbKyogi = null;
-                        Hashtable htbSenshu = new Hashtable();
+                        Hashtable htbRekidaiKirokuList = new Hashtable();
                         // Grouping relies on rows with the same event and sub-number arriving
                         // together. A key that reappears after a different key adds its row to the
                         // most recently created table.
                         foreach(DataRow row in dtb.Rows)
                         {
                             string strSenshu = row["KYOGINO"] + "-" + row["SABUNO"];
-                            if (!htbSenshu.ContainsKey(strSenshu))
+                            if (!htbRekidaiKirokuList.ContainsKey(strSenshu))
                             {
-                                //親DataTabl編集開始
+                                //親DataTable編集開始
                                 dtbKyogi = new DataTable();
 
                                 dtbKyogi.Columns.Add("Shubetsu", typeof(string));
@@ -76,8 +76,8 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 dtbKyogi.Columns.Add("Hizuke", typeof(string));
                                 dtbKyogi.Columns.Add("ShubetsuMei", typeof(string));
 
-                                htbSenshu.Add(strSenshu, dtbKyogi);
-                                //親DataTabl編集終了
+                                htbRekidaiKirokuList.Add(strSenshu, dtbKyogi);
+                                //親DataTable編集終了
                             }
 
                             //親Row編集開始
@@ -104,7 +104,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             //親Row編集終了
                         }
 
-                        htbOutputData.Add("RekidaiKirokuList", htbSenshu);
+                        htbOutputData.Add("RekidaiKirokuList", htbRekidaiKirokuList);
                     }
                 }
                 catch (System.Exception ex)

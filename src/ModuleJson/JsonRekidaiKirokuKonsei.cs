@@ -60,7 +60,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         objAdapter.Fill(dtb);
 
                         DataTable dtbKyogi = null;
-                        Hashtable htbSenshu = new Hashtable();
+                        Hashtable htbRekidaiKirokuList = new Hashtable();
                         // Rows are grouped by event number and sub-number, so rows from the stored
                         // procedure must arrive with each group contiguous. If a key repeats after
                         // another key, the new row goes into whichever table was created last, not
@@ -69,9 +69,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         {
                             // Key example: event 12, sub-number 3 gives "12-3".
                             string strSenshu = row["KYOGINO"] + "-" + row["SABUNO"];
-                            if (!htbSenshu.ContainsKey(strSenshu))
+                            if (!htbRekidaiKirokuList.ContainsKey(strSenshu))
                             {
-                                //親DataTabl編集開始
+                                //親DataTable編集開始
                                 dtbKyogi = new DataTable();
 
                                 dtbKyogi.Columns.Add("Shubetsu", typeof(string));
@@ -81,8 +81,8 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 dtbKyogi.Columns.Add("Details", typeof(DataTable));
                                 dtbKyogi.Columns.Add("ShubetsuMei", typeof(string));
 
-                                htbSenshu.Add(strSenshu, dtbKyogi);
-                                //親DataTabl編集終了
+                                htbRekidaiKirokuList.Add(strSenshu, dtbKyogi);
+                                //親DataTable編集終了
                             }
 
                             //親Row編集開始
@@ -116,18 +116,18 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             dtbKyogi.Rows.Add(rowKyogi);
                             //親Row編集終了
 
-                            //子DataTabl編集開始　記録集個人取得
+                            //子DataTable編集開始　記録集個人取得
 
-                            SqlCommand objCommandSenshu = objConn.CreateCommand();
-                            objCommandSenshu.CommandType = CommandType.StoredProcedure;
-                            objCommandSenshu.CommandText = "KonseiRekidaiDetails";
-                            objCommandSenshu.Parameters.AddWithValue("@TAIKAINO", p_TaikaiInfo.GetPTaikaino());
-                            objCommandSenshu.Parameters.AddWithValue("@REKIDAINO", row["REKIDAINO"]);
-                            DataTable dtbSenshu = new DataTable();
-                            SqlDataAdapter objAdapterSenshu = new SqlDataAdapter(objCommandSenshu);
-                            objAdapterSenshu.Fill(dtbSenshu);
+                            SqlCommand objCommandDetails = objConn.CreateCommand();
+                            objCommandDetails.CommandType = CommandType.StoredProcedure;
+                            objCommandDetails.CommandText = "KonseiRekidaiDetails";
+                            objCommandDetails.Parameters.AddWithValue("@TAIKAINO", p_TaikaiInfo.GetPTaikaino());
+                            objCommandDetails.Parameters.AddWithValue("@REKIDAINO", row["REKIDAINO"]);
+                            DataTable dtbDetails = new DataTable();
+                            SqlDataAdapter objAdapterDetails = new SqlDataAdapter(objCommandDetails);
+                            objAdapterDetails.Fill(dtbDetails);
 
-                            if(dtbSenshu.Rows.Count > 0) 
+                            if(dtbDetails.Rows.Count > 0) 
                             {
                                 DataTable dtbKiroku = new DataTable();
 
@@ -136,13 +136,13 @@ namespace DRANERIO.DRANERIO.ModuleJson
 
                                 rowKyogi["Details"] = dtbKiroku;
 
-                                foreach (DataRow rowSenshu in dtbSenshu.Rows)
+                                foreach (DataRow rowDetails in dtbDetails.Rows)
                                 {
                                     //子Row編集開始
                                     DataRow rowKiroku = dtbKiroku.NewRow();
 
-                                    rowKiroku["ShumokuMei"] = rowSenshu["SYUMOKUMEI"];
-                                    rowKiroku["Kiroku"] = rowSenshu["KIROKU"];
+                                    rowKiroku["ShumokuMei"] = rowDetails["SYUMOKUMEI"];
+                                    rowKiroku["Kiroku"] = rowDetails["KIROKU"];
 
                                     dtbKiroku.Rows.Add(rowKiroku);
                                     //子Row編集終了
@@ -150,12 +150,12 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             }
 
 
-                            //子DataTabl編集終了
+                            //子DataTable編集終了
                         }
 
                         // The key name matches the non-combined records file, so both JSON files
                         // share one top-level shape.
-                        htbOutputData.Add("RekidaiKirokuList", htbSenshu);
+                        htbOutputData.Add("RekidaiKirokuList", htbRekidaiKirokuList);
                     }
                 }
                 catch (System.Exception ex)

@@ -83,8 +83,8 @@ namespace DRANERIO.DRANERIO.ModuleJson
 
                         // 実行結果をDataTableに格納
                         DataTable dtbResult = new DataTable();
-                        SqlDataAdapter adaper = new SqlDataAdapter( cmdDb );
-                        adaper.Fill( dtbResult );
+                        SqlDataAdapter adapter = new SqlDataAdapter( cmdDb );
+                        adapter.Fill( dtbResult );
 
                         // 競技番号&番組番号でグルーピング
                         DataTable dtb = null;
@@ -115,31 +115,31 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             }
                             DataRow newRow = dtb.NewRow();
 
-                            string kiroku = "";
+                            string strKiroku = "";
 
                             if( !dr.IsNull( "KIROKU" ) )
                             {
                                 // The cast assumes KIROKU is a decimal column; any other type
                                 // throws InvalidCastException. "G29" drops trailing zeros, so
                                 // 10.50 becomes "10.5".
-                                decimal dec = ( decimal )dr["KIROKU"];
-                                kiroku = dec.ToString( "G29" );
+                                decimal decKiroku = ( decimal )dr["KIROKU"];
+                                strKiroku = decKiroku.ToString( "G29" );
                             }
 
                             newRow["Shubetsu"]    = dr["COMMENTRYAKU"];
                             newRow["SenshuMei"]   = dr["SENSYUMEI"];
-                            newRow["Kiroku"]      = kiroku;
+                            newRow["Kiroku"]      = strKiroku;
                             newRow["Hizuke"]      = dr["HIDUKE"];
 
                             // CommentInfoから名称取得
-                            Hashtable htb2     = p_CommentInfo.GetHtbComment();
+                            Hashtable htbComment     = p_CommentInfo.GetHtbComment();
 
                             // The short comment code is used to look up its full name; when there
                             // is no match, ShubetsuMei is left null.
-                            if( htb2.ContainsKey( dr["COMMENTRYAKU"] ) ) 
+                            if( htbComment.ContainsKey( dr["COMMENTRYAKU"] ) ) 
                             {
-                                Hashtable htb3 = ( Hashtable ) htb2[ dr[ "COMMENTRYAKU" ] ];
-                                newRow["ShubetsuMei"] = htb3[ "CommentMei" ];
+                                Hashtable htbCommentRow = ( Hashtable ) htbComment[ dr[ "COMMENTRYAKU" ] ];
+                                newRow["ShubetsuMei"] = htbCommentRow[ "CommentMei" ];
                             }
 
                             dtb.Rows.Add( newRow );

@@ -46,25 +46,25 @@ namespace DRANERIO.DRANERIO.ModuleJson
             try
             {
                 // ラベルの出力ファイルを『大会情報』にセット
-                p_pgbOutputFileTask.Invoke(("『大会情報』出力中"));
+                p_pgbOutputFileTask.Invoke("『大会情報』出力中");
 
                 // ログ出力
                 this.PLogOutput.OutputLog("「大会情報」\t出力開始");
 
-                Hashtable rtnFillerTaikai = new Hashtable();
+                Hashtable htbTaikai = new Hashtable();
 
                 try
                 {
                     // 大会名
-                    rtnFillerTaikai.Add("TaikaiMei", p_TaikaiInfo.GetPTaikaimei());
+                    htbTaikai.Add("TaikaiMei", p_TaikaiInfo.GetPTaikaimei());
                     // 期間
-                    rtnFillerTaikai.Add("Kikan", p_TaikaiInfo.GetPKikan());
+                    htbTaikai.Add("Kikan", p_TaikaiInfo.GetPKikan());
                     // 大会名と期間 HTML側で結合するように指示されているが、HTML側ではTaikaiＭｅｉと増えKikiが別々に来ると判断できないため対処する
-                    rtnFillerTaikai.Add("TaikaiMeiKikan", (p_TaikaiInfo.GetPTaikaimei() + "　" + p_TaikaiInfo.GetPKikan()));
+                    htbTaikai.Add("TaikaiMeiKikan", p_TaikaiInfo.GetPTaikaimei() + "　" + p_TaikaiInfo.GetPKikan());
                     // PoweredByテキスト
-                    rtnFillerTaikai.Add("PoweredByText", Module.ComIni.GetIniValue(Module.ComDef.CNST_OPTION_SETTING_PATH, "Html", "PoweredByText"));
+                    htbTaikai.Add("PoweredByText", Module.ComIni.GetIniValue(Module.ComDef.CNST_OPTION_SETTING_PATH, "Html", "PoweredByText"));
                     // PoweredBy色
-                    rtnFillerTaikai.Add("PoweredByColor", Module.ComIni.GetIniValue(Module.ComDef.CNST_OPTION_SETTING_PATH, "Html", "PoweredByColor"));
+                    htbTaikai.Add("PoweredByColor", Module.ComIni.GetIniValue(Module.ComDef.CNST_OPTION_SETTING_PATH, "Html", "PoweredByColor"));
                 }
                 catch (Exception ex)
                 {
@@ -74,7 +74,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                 try
                 {
                     //ファイル出力
-                    Module.ComFunc.OutputJson(rtnFillerTaikai, null, "Taikai.json", p_bolForcedFlg);
+                    Module.ComFunc.OutputJson(htbTaikai, null, "Taikai.json", p_bolForcedFlg);
                 }
                 catch (Exception ex)
                 {

@@ -32,9 +32,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
 				var htbOutput = new Hashtable();
 				// The key has the form meet-contest-method, so it needs at least three
 				// dash-separated parts or the indexing below throws.
-				string[] strDetailsFplit = p_strDetails.Split('-');
-				string strTaikouNo = strDetailsFplit[1];
-				string strRadio = strDetailsFplit[2];
+				string[] strDetailsSplit = p_strDetails.Split('-');
+				string strTaikouNo = strDetailsSplit[1];
+				string strHouhou = strDetailsSplit[2];
 				htbOutput.Add("TaikosenNo", strTaikouNo);
 				htbOutput.Add("SubNo", "0");
 				//------対抗競技の結果出力
@@ -48,23 +48,23 @@ namespace DRANERIO.DRANERIO.ModuleJson
 					cmd.Parameters.AddWithValue("@TAIKAINO", p_TaikaiInfo.GetPTaikaino());
 					cmd.Parameters.AddWithValue("@TAIKOSENNO", strTaikouNo);
 
-					var dt = new DataTable();
+					var dtKyogi = new DataTable();
 					var da1 = new SqlDataAdapter(cmd);
-					da1.Fill(dt);
+					da1.Fill(dtKyogi);
 
 					var htbHeader = new Hashtable();
 					htbHeader["Jyuni"] = "順位";
 					// Method 1 uses the affiliation heading; methods 2 and 3 show region names and
 					// use the region heading.
-					if (string.Equals(strRadio, "1"))
+					if (string.Equals(strHouhou, "1"))
 					{
 						htbHeader["Shozoku"] = "所属";
 					}
-					else if (string.Equals(strRadio, "2"))
+					else if (string.Equals(strHouhou, "2"))
 					{
 						htbHeader["Shozoku"] = "所属地";
 					}
-					else if (string.Equals(strRadio, "3"))
+					else if (string.Equals(strHouhou, "3"))
 					{
 						htbHeader["Shozoku"] = "所属地";
 					}
@@ -75,16 +75,16 @@ namespace DRANERIO.DRANERIO.ModuleJson
 					htbOutput["HeaderList"] = htbHeader;
 					// KyogiList stays null when the contest has no events, so the header always
 					// carries the key.
-					if (dt.Rows.Count > 0)
+					if (dtKyogi.Rows.Count > 0)
 					{
-						var dtKirokuMei = new DataTable("KyogiList");
-						dtKirokuMei.Columns.Add("KyogiNo", typeof(string));
-						dtKirokuMei.Columns.Add("KyogiMei", typeof(string));
-						htbHeader["KyogiList"] = dtKirokuMei;
-						foreach (DataRow item in dt.Rows)
+						var dtKyogiList = new DataTable("KyogiList");
+						dtKyogiList.Columns.Add("KyogiNo", typeof(string));
+						dtKyogiList.Columns.Add("KyogiMei", typeof(string));
+						htbHeader["KyogiList"] = dtKyogiList;
+						foreach (DataRow item in dtKyogi.Rows)
 						{
-							var t = dtKirokuMei.NewRow();
-							dtKirokuMei.Rows.Add(t);
+							var t = dtKyogiList.NewRow();
+							dtKyogiList.Rows.Add(t);
 							t["KyogiNo"] = item["KYOGINO"].ToString();
 							t["KyogiMei"] = Module.ComFunc.CutKyogiMei(item["KYOGIMEI"].ToString());
 						}
@@ -104,15 +104,15 @@ namespace DRANERIO.DRANERIO.ModuleJson
 					// A method other than 1, 2 or 3 leaves the procedure name empty, and the call
 					// that follows fails.
 					string strSyukeiSp = "";
-					if (string.Equals(strRadio, "1"))
+					if (string.Equals(strHouhou, "1"))
 					{
 						strSyukeiSp = "SyozokuSyukei";
 					}
-					else if (string.Equals(strRadio, "2"))
+					else if (string.Equals(strHouhou, "2"))
 					{
 						strSyukeiSp = "SyozokutiSyukei";
 					}
-					else if (string.Equals(strRadio, "3"))
+					else if (string.Equals(strHouhou, "3"))
 					{
 						strSyukeiSp = "KozinsyozokuSyukei";
 					}
@@ -148,14 +148,14 @@ namespace DRANERIO.DRANERIO.ModuleJson
 
 							// Slots for events with no matching score row stay null rather than
 							// empty.
-							var strTaikouKirokuList = new string[dt.Rows.Count];
+							var strTaikouKirokuList = new string[dtKyogi.Rows.Count];
 							foreach (DataRow rKiroku in dtKiroku.Rows)
 							{
 								int intIndex = 0;
 								// Finds the event's position in the header list; a score for an
 								// unknown event leaves the index equal to the row count and is
 								// dropped.
-								foreach (DataRow rKyogi in dt.Rows)
+								foreach (DataRow rKyogi in dtKyogi.Rows)
 								{
 									if (string.Equals(rKyogi["KYOGINO"].ToString(), rKiroku["KYOGINO"].ToString()))
 									{
@@ -163,7 +163,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
 									}
 									intIndex += 1;
 								}
-								if (intIndex < dt.Rows.Count)
+								if (intIndex < dtKyogi.Rows.Count)
 								{
 									strTaikouKirokuList[intIndex] = "";
 									if (!rKiroku.IsNull("TOKUTEN"))
@@ -176,17 +176,17 @@ namespace DRANERIO.DRANERIO.ModuleJson
 							}
 
 							string strShozoku = "";
-							if (string.Equals(strRadio, "1"))
+							if (string.Equals(strHouhou, "1"))
 							{
 								// Method 1 shows affiliation and region on two lines; the br tag
 								// is for the page that renders this value.
 								strShozoku = rSyukei["SYOZOKUMEI"].ToString() + "<br>" + rSyukei["SYOZOKUTIMEI"].ToString();
 							}
-							else if (string.Equals(strRadio, "2"))
+							else if (string.Equals(strHouhou, "2"))
 							{
 								strShozoku = rSyukei["SYOZOKUTIMEI"].ToString();
 							}
-							else if (string.Equals(strRadio, "3"))
+							else if (string.Equals(strHouhou, "3"))
 							{
 								strShozoku = rSyukei["KOJINSYOZOKUTIMEI"].ToString();
 							}

@@ -143,9 +143,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
 					cmd.CommandText = "TaikouSyukei";
 					//入力パラメータ
 					cmd.Parameters.AddWithValue("@TAIKAINO", p_TaikaiInfo.GetPTaikaino());
-					var dt1 = new DataTable();
+					var dtTaikouSyukei = new DataTable();
 					var da1 = new SqlDataAdapter(cmd);
-					da1.Fill(dt1);
+					da1.Fill(dtTaikouSyukei);
 
 					var dtShukeiList = new DataTable("TaikouShukeiList");
 					dtShukeiList.Columns.Add("ShukeiMei", typeof(string));
@@ -155,22 +155,21 @@ namespace DRANERIO.DRANERIO.ModuleJson
 					htbResult.Add("TaikouShukeiList", dtShukeiList);
 
 					//View部分出力
-					foreach (DataRow r in dt1.Rows)
+					foreach (DataRow rSyukei in dtTaikouSyukei.Rows)
 					{
 						var t = dtShukeiList.NewRow();
 						dtShukeiList.Rows.Add(t);
-						var shukeimei = r["SYUKEIMEI"].ToString();
+						var shukeimei = rSyukei["SYUKEIMEI"].ToString();
 						// The detail key is meet-contest-method; JsonTaikouResult splits it on
 						// dashes, so these parts must not contain a dash.
-						var details = p_TaikaiInfo.GetPTaikaino() + "-" + r["TAIKOSENNO"].ToString() + "-" + r["HOUHOU"].ToString();
-						string link = "";
-						link = "./details/" + details + "_TaikouResult.html";
+						var details = p_TaikaiInfo.GetPTaikaino() + "-" + rSyukei["TAIKOSENNO"].ToString() + "-" + rSyukei["HOUHOU"].ToString();
+						string link = "./details/" + details + "_TaikouResult.html";
 						string status = "";
 						
 						//対抗戦集計順位を検索
 						//対抗競技の結果出力
 						bool syukei = false;
-						bool syuri = false;
+						bool bolMikan = false;
 						
 						{
 							var cmd1 = cn.CreateCommand();
@@ -178,22 +177,22 @@ namespace DRANERIO.DRANERIO.ModuleJson
 							cmd1.CommandText = "TaikouKyogi";
 							//入力パラメータ
 							cmd1.Parameters.AddWithValue("@TAIKAINO", p_TaikaiInfo.GetPTaikaino());
-							cmd1.Parameters.AddWithValue("@TAIKOSENNO", r["TAIKOSENNO"].ToString());
+							cmd1.Parameters.AddWithValue("@TAIKOSENNO", rSyukei["TAIKOSENNO"].ToString());
 
 							var dt = new DataTable();
 							var da2 = new SqlDataAdapter(cmd1);
 							da2.Fill(dt);
-							foreach (DataRow k in dt.Rows)
+							foreach (DataRow rKyogi in dt.Rows)
 							{
 								// SYUKEI above zero marks a totalled event; any other value marks
 								// one still pending.
-								if ((int)k["SYUKEI"] > 0)
+								if ((int)rKyogi["SYUKEI"] > 0)
 								{
 									syukei = true;
 								}
 								else
 								{
-									syuri = true;
+									bolMikan = true;
 								}
 							}
 						}
@@ -204,7 +203,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
 							status = "未集計";
 							link = "";
 						}
-						else if (syuri)
+						else if (bolMikan)
 						{
 							status = "集計中";
 						}

@@ -228,7 +228,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                     nitteiWorkDtb.Columns.Add("Key", typeof(string));
                     nitteiWorkDtb.Columns.Add("Value", typeof(string));
 
-                    // 日日程のHashtbale
+                    // 日日程のHashtable
                     Hashtable htbTimeTable = new Hashtable();
 
                     // 日程数分繰り返し
@@ -241,68 +241,68 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         nitteiWorkDrw["Value"] = nitteiDrw["HIDUKE_DISP"];
                         nitteiWorkDtb.Rows.Add(nitteiWorkDrw);
 
-                        // 種目別のHashtbale
+                        // 種目別のHashtable
                         Hashtable htbSyumoku = new Hashtable();
 
                         // 種目名（正式種目＋'a'）
                         foreach (string strShumoku in Module.ComDef.CNST_ARY_SHUMOKU)
                         {
-                            // 性別別のHashtbale
+                            // 性別別のHashtable
                             Hashtable htbSeibetsu = new Hashtable();
 
                             // 性別名（正式性別＋'a'）
                             foreach (string strSeibetsu in Module.ComDef.CNST_ARY_SEIBETSU)
                             {
                                 // 競技結果情報取得用
-                                SqlCommand taimryotonCmd = cnn.CreateCommand();
-                                taimryotonCmd.CommandType = CommandType.StoredProcedure;
-                                taimryotonCmd.CommandText = "TimeTableList_smh";
-                                taimryotonCmd.Parameters.AddWithValue("@TAIKAINO", p_TaikaiInfo.GetPTaikaino());
-                                taimryotonCmd.Parameters.AddWithValue("@HIDUKE", strKeyHiduke);
+                                SqlCommand timeTableCmd = cnn.CreateCommand();
+                                timeTableCmd.CommandType = CommandType.StoredProcedure;
+                                timeTableCmd.CommandText = "TimeTableList_smh";
+                                timeTableCmd.Parameters.AddWithValue("@TAIKAINO", p_TaikaiInfo.GetPTaikaino());
+                                timeTableCmd.Parameters.AddWithValue("@HIDUKE", strKeyHiduke);
                                 // In each key only 'a' becomes '%', so the "a" entry of each list
                                 // acts as a wildcard that matches every event or sex.
-                                taimryotonCmd.Parameters.AddWithValue("@SYUMOKU", strShumoku.Replace('a', '%'));
-                                taimryotonCmd.Parameters.AddWithValue("@SEIBETUNO", strSeibetsu.Replace('a', '%'));
+                                timeTableCmd.Parameters.AddWithValue("@SYUMOKU", strShumoku.Replace('a', '%'));
+                                timeTableCmd.Parameters.AddWithValue("@SEIBETUNO", strSeibetsu.Replace('a', '%'));
 
                                 // 競技結果情報取得
                                 DataTable timeTableDtb = new DataTable("TimeTable");
 
                                 // 情報埋め込み用
-                                SqlDataAdapter timeTableDap = new SqlDataAdapter(taimryotonCmd);
+                                SqlDataAdapter timeTableDap = new SqlDataAdapter(timeTableCmd);
                                 timeTableDap.Fill(timeTableDtb);
 
-                                DataTable dstTim = new DataTable("TimeTable");
-                                dstTim.Columns.Add("No", typeof(string));
-                                dstTim.Columns.Add("KaishiJikan", typeof(string));
-                                dstTim.Columns.Add("ShoushuJikan", typeof(string));
-                                dstTim.Columns.Add("KyogiBasho", typeof(string));
-                                dstTim.Columns.Add("KyogiMei", typeof(string));
-                                dstTim.Columns.Add("Round", typeof(string));
-                                dstTim.Columns.Add("Kumi", typeof(string));
-                                dstTim.Columns.Add("Chakudori", typeof(string));
-                                dstTim.Columns.Add("RollCall", typeof(string));
-                                dstTim.Columns.Add("KyogiKekka", typeof(string));
-                                dstTim.Columns.Add("Kumiwake", typeof(string));
-                                dstTim.Columns.Add("KumiwakeFlg", typeof(string));
-                                dstTim.Columns.Add("LinkRound", typeof(string));
-                                dstTim.Columns.Add("LinkKumi", typeof(string));
-                                dstTim.Columns.Add("KekkaFlg", typeof(string));
-                                dstTim.Columns.Add("Host", typeof(string));
+                                DataTable timeTableWorkDtb = new DataTable("TimeTable");
+                                timeTableWorkDtb.Columns.Add("No", typeof(string));
+                                timeTableWorkDtb.Columns.Add("KaishiJikan", typeof(string));
+                                timeTableWorkDtb.Columns.Add("ShoushuJikan", typeof(string));
+                                timeTableWorkDtb.Columns.Add("KyogiBasho", typeof(string));
+                                timeTableWorkDtb.Columns.Add("KyogiMei", typeof(string));
+                                timeTableWorkDtb.Columns.Add("Round", typeof(string));
+                                timeTableWorkDtb.Columns.Add("Kumi", typeof(string));
+                                timeTableWorkDtb.Columns.Add("Chakudori", typeof(string));
+                                timeTableWorkDtb.Columns.Add("RollCall", typeof(string));
+                                timeTableWorkDtb.Columns.Add("KyogiKekka", typeof(string));
+                                timeTableWorkDtb.Columns.Add("Kumiwake", typeof(string));
+                                timeTableWorkDtb.Columns.Add("KumiwakeFlg", typeof(string));
+                                timeTableWorkDtb.Columns.Add("LinkRound", typeof(string));
+                                timeTableWorkDtb.Columns.Add("LinkKumi", typeof(string));
+                                timeTableWorkDtb.Columns.Add("KekkaFlg", typeof(string));
+                                timeTableWorkDtb.Columns.Add("Host", typeof(string));
 
-                                dstTim.Columns.Add("KyogiKekkaInputFlg", typeof(string));
+                                timeTableWorkDtb.Columns.Add("KyogiKekkaInputFlg", typeof(string));
 
                                 //競技数分繰り返し
-                                foreach (DataRow datRowTol in timeTableDtb.Rows)
+                                foreach (DataRow timeTableDrw in timeTableDtb.Rows)
                                 {
-                                    DataRow drwNew = dstTim.NewRow();
+                                    DataRow drwNew = timeTableWorkDtb.NewRow();
 
                                     // ラウンドの名称に種目が付いていれば削除
-                                    string strRoundJust = Module.ComFunc.CutKyogiMei((string)datRowTol["KYOGIMEI"]);
+                                    string strKyogiMei = Module.ComFunc.CutKyogiMei((string)timeTableDrw["KYOGIMEI"]);
                                     // ラウンド名から競技名を取得する。
 
                                     // 全済みかどうか
                                     string strKumiwakeFlg = "0";
-                                    if (object.Equals("全済", datRowTol["KUMIWAKEFLG"]))
+                                    if (object.Equals("全済", timeTableDrw["KUMIWAKEFLG"]))
                                     {
                                         strKumiwakeFlg = "1";
                                     }
@@ -311,7 +311,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                     string strLinkRoundKey = "";
 
                                     //ラウンド結果キー
-                                    string strRoundKekkaKey = (string)datRowTol["KEKKAFLG"];
+                                    string strRoundKekkaKey = (string)timeTableDrw["KEKKAFLG"];
                                     // KEKKAFLG must hold at least seven '-'-separated parts; part
                                     // 5 is the event and part 6 the venue type, and a shorter key
                                     // throws IndexOutOfRangeException.
@@ -359,36 +359,36 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                         strLinkRoundKey = "./result/throwing/" + strKeyHiduke + "_" + strRoundKekkaKey + "_ResultThrowing.html";
                                     }
 
-                                    drwNew["No"] = datRowTol["NUMBER"];
-                                    drwNew["KaishiJikan"] = datRowTol["KAISI"];
-                                    drwNew["ShoushuJikan"] = datRowTol["SYOSYU"];
-                                    drwNew["KyogiBasho"] = datRowTol["BASYO"];
-                                    drwNew["KyogiMei"] = strRoundJust;
-                                    drwNew["Round"] = datRowTol["ROUNDMEI"];
-                                    drwNew["Kumi"] = datRowTol["KUMINO"];
-                                    drwNew["Chakudori"] = datRowTol["TYAKUDORI"];
-                                    drwNew["RollCall"] = datRowTol["ROLLCALLFLG"];
-                                    drwNew["KyogiKekka"] = datRowTol["RESULT"];
-                                    drwNew["Kumiwake"] = datRowTol["KUMIWAKEFLG"];
+                                    drwNew["No"] = timeTableDrw["NUMBER"];
+                                    drwNew["KaishiJikan"] = timeTableDrw["KAISI"];
+                                    drwNew["ShoushuJikan"] = timeTableDrw["SYOSYU"];
+                                    drwNew["KyogiBasho"] = timeTableDrw["BASYO"];
+                                    drwNew["KyogiMei"] = strKyogiMei;
+                                    drwNew["Round"] = timeTableDrw["ROUNDMEI"];
+                                    drwNew["Kumi"] = timeTableDrw["KUMINO"];
+                                    drwNew["Chakudori"] = timeTableDrw["TYAKUDORI"];
+                                    drwNew["RollCall"] = timeTableDrw["ROLLCALLFLG"];
+                                    drwNew["KyogiKekka"] = timeTableDrw["RESULT"];
+                                    drwNew["Kumiwake"] = timeTableDrw["KUMIWAKEFLG"];
                                     drwNew["KumiwakeFlg"] = strKumiwakeFlg;
                                     drwNew["LinkRound"] = strLinkRoundKey;
                                     // The "#kumi_" anchor takes KUMINO as it stands, so a DBNull
                                     // heat gives a link ending in "#kumi_".
-                                    drwNew["LinkKumi"] = (strLinkRoundKey + "#kumi_" + datRowTol["KUMINO"]);
+                                    drwNew["LinkKumi"] = (strLinkRoundKey + "#kumi_" + timeTableDrw["KUMINO"]);
                                     drwNew["KekkaFlg"] = strRoundKekkaKey;
-                                    drwNew["Host"] = datRowTol["HOST"];
+                                    drwNew["Host"] = timeTableDrw["HOST"];
 
-                                    // 競技結果が全て入寮中かどうかのフラグ
+                                    // 競技結果が全て入力中かどうかのフラグ
                                     string strKyogiKekkaInputFlg = "0";
                                     // The flag is "1" only for a non-empty result not among the
                                     // listed statuses; an empty or null result leaves "0".
-                                    if (!datRowTol["RESULT"].ToString().Equals("確定")
-                                        && !datRowTol["RESULT"].ToString().Equals("全済")
-                                        && !datRowTol["RESULT"].ToString().Equals("審議中")
-                                        && !datRowTol["RESULT"].ToString().Equals("入力中")
-                                        && !datRowTol["RESULT"].ToString().Equals("ﾍﾞｽﾄ8")
-                                        && !datRowTol["RESULT"].ToString().Equals("準決")
-                                        && !string.IsNullOrEmpty(datRowTol["RESULT"].ToString()))
+                                    if (!timeTableDrw["RESULT"].ToString().Equals("確定")
+                                        && !timeTableDrw["RESULT"].ToString().Equals("全済")
+                                        && !timeTableDrw["RESULT"].ToString().Equals("審議中")
+                                        && !timeTableDrw["RESULT"].ToString().Equals("入力中")
+                                        && !timeTableDrw["RESULT"].ToString().Equals("ﾍﾞｽﾄ8")
+                                        && !timeTableDrw["RESULT"].ToString().Equals("準決")
+                                        && !string.IsNullOrEmpty(timeTableDrw["RESULT"].ToString()))
                                     {
                                         strKyogiKekkaInputFlg = "1";
                                     }
@@ -424,17 +424,17 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                         htbKumiShoshuJikan.Add(drwNew["Kumi"], drwNew["ShoushuJikan"]);
                                     }
 
-                                    dstTim.Rows.Add(drwNew);
+                                    timeTableWorkDtb.Rows.Add(drwNew);
                                 }
                                 DataSet timeTableDst = new DataSet();
-                                timeTableDst.Tables.Add(dstTim);
-                                htbSeibetsu.Add((object)("Seibetsu_" + strSeibetsu), (object)timeTableDst);
+                                timeTableDst.Tables.Add(timeTableWorkDtb);
+                                htbSeibetsu.Add("Seibetsu_" + strSeibetsu, timeTableDst);
                             }
-                            htbSyumoku.Add((object)("Shumoku_" + strShumoku), (object)htbSeibetsu);
+                            htbSyumoku.Add("Shumoku_" + strShumoku, htbSeibetsu);
                         }
                         // Add throws on a repeated date, so TimeTableCount must return each HIDUKE
                         // only once.
-                        htbTimeTable.Add((Object)strKeyHiduke, (Object)htbSyumoku);
+                        htbTimeTable.Add(strKeyHiduke, htbSyumoku);
                     }
 
                     #region 各種JSONファイル出力用データ
@@ -448,11 +448,11 @@ namespace DRANERIO.DRANERIO.ModuleJson
                     cmdTimerace.CommandType = CommandType.StoredProcedure;
                     cmdTimerace.CommandText = "TimeraceList";
                     cmdTimerace.Parameters.AddWithValue("@TAIKAINO", p_TaikaiInfo.GetPTaikaino());
-                    DataTable drwTimerace = new DataTable();
+                    DataTable timeraceDtb = new DataTable();
                     SqlDataAdapter dapTimerace = new SqlDataAdapter(cmdTimerace);
-                    dapTimerace.Fill(drwTimerace);
+                    dapTimerace.Fill(timeraceDtb);
                     // Only the row count matters; the contents of the lists are not used.
-                    if (drwTimerace.Rows.Count > 0)
+                    if (timeraceDtb.Rows.Count > 0)
                     {
                         strTimeraceFlg = "1";
                     }
@@ -463,10 +463,10 @@ namespace DRANERIO.DRANERIO.ModuleJson
                     cmdKonsei.CommandType = CommandType.StoredProcedure;
                     cmdKonsei.CommandText = "KonseiKyogi";
                     cmdKonsei.Parameters.AddWithValue("@TAIKAINO", p_TaikaiInfo.GetPTaikaino());
-                    DataTable drwKonsei = new DataTable();
+                    DataTable konseiDtb = new DataTable();
                     SqlDataAdapter dapKonsei = new SqlDataAdapter(cmdKonsei);
-                    dapKonsei.Fill(drwKonsei);
-                    if (drwKonsei.Rows.Count > 0)
+                    dapKonsei.Fill(konseiDtb);
+                    if (konseiDtb.Rows.Count > 0)
                     {
                         strKonseiFlg = "1";
                     }
@@ -477,10 +477,10 @@ namespace DRANERIO.DRANERIO.ModuleJson
                     cmdTaikou.CommandType = CommandType.StoredProcedure;
                     cmdTaikou.CommandText = "TaikouSyukei";
                     cmdTaikou.Parameters.AddWithValue("@TAIKAINO", p_TaikaiInfo.GetPTaikaino());
-                    DataTable drwTaikou = new DataTable();
+                    DataTable taikouDtb = new DataTable();
                     SqlDataAdapter dapTaikou = new SqlDataAdapter(cmdTaikou);
-                    dapTaikou.Fill(drwTaikou);
-                    if (drwTaikou.Rows.Count > 0)
+                    dapTaikou.Fill(taikouDtb);
+                    if (taikouDtb.Rows.Count > 0)
                     {
                         strTaikouFlg = "1";
                     }
@@ -494,40 +494,40 @@ namespace DRANERIO.DRANERIO.ModuleJson
                     cmdSyumokuBetsu.CommandText = "SyumokuBetsuList";
                     cmdSyumokuBetsu.Parameters.AddWithValue("@TAIKAINO", p_TaikaiInfo.GetPTaikaino());
 
-                    DataTable drwWorkSyumokuBetsu = new DataTable("SyumokuBetsu");
+                    DataTable syumokuBetsuDtb = new DataTable("SyumokuBetsu");
                     SqlDataAdapter dapSyumokuBetsu = new SqlDataAdapter(cmdSyumokuBetsu);
-                    dapSyumokuBetsu.Fill(drwWorkSyumokuBetsu);
+                    dapSyumokuBetsu.Fill(syumokuBetsuDtb);
 
-                    DataTable dstSyu = new DataTable("SyumokuBetsu");
-                    dstSyu.Columns.Add("No", typeof(string));
-                    dstSyu.Columns.Add("KaishiJikan", typeof(string));
-                    dstSyu.Columns.Add("ShoushuJikan", typeof(string));
-                    dstSyu.Columns.Add("KyogiBasho", typeof(string));
-                    dstSyu.Columns.Add("KyogiMei", typeof(string));
-                    dstSyu.Columns.Add("Round", typeof(string));
-                    dstSyu.Columns.Add("Kumi", typeof(string));
-                    dstSyu.Columns.Add("Chakudori", typeof(string));
-                    dstSyu.Columns.Add("RollCall", typeof(string));
-                    dstSyu.Columns.Add("KyogiKekka", typeof(string));
-                    dstSyu.Columns.Add("Kumiwake", typeof(string));
-                    dstSyu.Columns.Add("KumiwakeFlg", typeof(string));
-                    dstSyu.Columns.Add("LinkRound", typeof(string));
-                    dstSyu.Columns.Add("LinkKumi", typeof(string));
-                    dstSyu.Columns.Add("KekkaFlg", typeof(string));
-                    dstSyu.Columns.Add("Host", typeof(string));
-                    dstSyu.Columns.Add("KyogiKekkaInputFlg", typeof(string));
+                    DataTable syumokuBetsuWorkDtb = new DataTable("SyumokuBetsu");
+                    syumokuBetsuWorkDtb.Columns.Add("No", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("KaishiJikan", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("ShoushuJikan", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("KyogiBasho", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("KyogiMei", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("Round", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("Kumi", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("Chakudori", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("RollCall", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("KyogiKekka", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("Kumiwake", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("KumiwakeFlg", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("LinkRound", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("LinkKumi", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("KekkaFlg", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("Host", typeof(string));
+                    syumokuBetsuWorkDtb.Columns.Add("KyogiKekkaInputFlg", typeof(string));
 
                     //競技数分繰り返し
-                    foreach (DataRow datRowTol in drwWorkSyumokuBetsu.Rows)
+                    foreach (DataRow syumokuBetsuDrw in syumokuBetsuDtb.Rows)
                     {
-                        DataRow drwNew = dstSyu.NewRow();
+                        DataRow drwNew = syumokuBetsuWorkDtb.NewRow();
                         //ラウンドの名称に種目が付いていれば削除
-                        string strRoundJust = Module.ComFunc.CutKyogiMei((string)datRowTol["KYOGIMEI"]);
+                        string strKyogiMei = Module.ComFunc.CutKyogiMei((string)syumokuBetsuDrw["KYOGIMEI"]);
                         //ラウンド名から競技名を取得する。
 
                         //全済みかどうか
                         string strKumiwakeFlg = "0";
-                        if (object.Equals("全済", datRowTol["KUMIWAKEFLG"]))
+                        if (object.Equals("全済", syumokuBetsuDrw["KUMIWAKEFLG"]))
                         {
                             strKumiwakeFlg = "1";
                         }
@@ -535,9 +535,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         //リンクリンクキー
                         string strLinkRoundKey = "";
                         //日付
-                        string strRoundHiduke = (string)datRowTol["HIDUKE"];
+                        string strRoundHiduke = (string)syumokuBetsuDrw["HIDUKE"];
                         //ラウンド結果キー
-                        string strRoundKekkaKey = (string)datRowTol["KEKKAFLG"];
+                        string strRoundKekkaKey = (string)syumokuBetsuDrw["KEKKAFLG"];
                         string[] strRoundKekkaKeys = strRoundKekkaKey.Split('-');
                         //種目
                         string strRoundShumoku = strRoundKekkaKeys[5];
@@ -577,41 +577,41 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             strLinkRoundKey = "./result/throwing/" + strRoundHiduke + "_" + strRoundKekkaKey + "_ResultThrowing.html";
                         }
 
-                        drwNew["No"] = datRowTol["NUMBER"];
-                        drwNew["KaishiJikan"] = datRowTol["KAISI"];
-                        drwNew["ShoushuJikan"] = datRowTol["SYOSYU"];
-                        drwNew["KyogiBasho"] = datRowTol["BASYO"];
-                        drwNew["KyogiMei"] = strRoundJust;
-                        drwNew["Round"] = datRowTol["ROUNDMEI"];
-                        drwNew["Kumi"] = datRowTol["KUMINO"];
-                        drwNew["Chakudori"] = datRowTol["TYAKUDORI"];
-                        drwNew["RollCall"] = datRowTol["ROLLCALLFLG"];
-                        drwNew["KyogiKekka"] = datRowTol["RESULT"];
-                        drwNew["Kumiwake"] = datRowTol["KUMIWAKEFLG"];
+                        drwNew["No"] = syumokuBetsuDrw["NUMBER"];
+                        drwNew["KaishiJikan"] = syumokuBetsuDrw["KAISI"];
+                        drwNew["ShoushuJikan"] = syumokuBetsuDrw["SYOSYU"];
+                        drwNew["KyogiBasho"] = syumokuBetsuDrw["BASYO"];
+                        drwNew["KyogiMei"] = strKyogiMei;
+                        drwNew["Round"] = syumokuBetsuDrw["ROUNDMEI"];
+                        drwNew["Kumi"] = syumokuBetsuDrw["KUMINO"];
+                        drwNew["Chakudori"] = syumokuBetsuDrw["TYAKUDORI"];
+                        drwNew["RollCall"] = syumokuBetsuDrw["ROLLCALLFLG"];
+                        drwNew["KyogiKekka"] = syumokuBetsuDrw["RESULT"];
+                        drwNew["Kumiwake"] = syumokuBetsuDrw["KUMIWAKEFLG"];
                         drwNew["KumiwakeFlg"] = strKumiwakeFlg;
                         drwNew["LinkRound"] = strLinkRoundKey;
-                        drwNew["LinkKumi"] = (strLinkRoundKey + "#kumi_" + datRowTol["KUMINO"]);
+                        drwNew["LinkKumi"] = (strLinkRoundKey + "#kumi_" + syumokuBetsuDrw["KUMINO"]);
                         drwNew["KekkaFlg"] = strRoundKekkaKey;
-                        drwNew["Host"] = datRowTol["HOST"];
+                        drwNew["Host"] = syumokuBetsuDrw["HOST"];
 
-                        // 競技結果が全て入寮中かどうかのフラグ
+                        // 競技結果が全て入力中かどうかのフラグ
                         string strKyogiKekkaInputFlg = "0";
-                        if (!datRowTol["RESULT"].ToString().Equals("確定")
-                                && !datRowTol["RESULT"].ToString().Equals("全済")
-                                && !datRowTol["RESULT"].ToString().Equals("審議中")
-                                && !datRowTol["RESULT"].ToString().Equals("入力中")
-                                && !datRowTol["RESULT"].ToString().Equals("ﾍﾞｽﾄ8")
-                                && !datRowTol["RESULT"].ToString().Equals("準決")
-                                && !string.IsNullOrEmpty(datRowTol["RESULT"].ToString()))
+                        if (!syumokuBetsuDrw["RESULT"].ToString().Equals("確定")
+                                && !syumokuBetsuDrw["RESULT"].ToString().Equals("全済")
+                                && !syumokuBetsuDrw["RESULT"].ToString().Equals("審議中")
+                                && !syumokuBetsuDrw["RESULT"].ToString().Equals("入力中")
+                                && !syumokuBetsuDrw["RESULT"].ToString().Equals("ﾍﾞｽﾄ8")
+                                && !syumokuBetsuDrw["RESULT"].ToString().Equals("準決")
+                                && !string.IsNullOrEmpty(syumokuBetsuDrw["RESULT"].ToString()))
                         {
                             strKyogiKekkaInputFlg = "1";
                         }
                         drwNew["KyogiKekkaInputFlg"] = strKyogiKekkaInputFlg;
 
                         //リストに競技名が無い場合は追加
-                        if (lstKyogi_Key.IndexOf(strRoundJust) == -1)
+                        if (lstKyogi_Key.IndexOf(strKyogiMei) == -1)
                         {
-                            lstKyogi_Key.Add(strRoundJust);
+                            lstKyogi_Key.Add(strKyogiMei);
                         }
 
                         // 出力情報HashtableのValueを取得、なければ初期化して生成
@@ -643,10 +643,10 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             htbKumiShoshuJikan.Add(drwNew["Kumi"], drwNew["ShoushuJikan"]);
                         }
 
-                        dstSyu.Rows.Add(drwNew);
+                        syumokuBetsuWorkDtb.Rows.Add(drwNew);
                     }
                     DataSet dstSyumokuBetsu = new DataSet();
-                    dstSyumokuBetsu.Tables.Add(dstSyu);
+                    dstSyumokuBetsu.Tables.Add(syumokuBetsuWorkDtb);
                     htbSyumokuBetsu.Add("SyumokuBetsu", dstSyumokuBetsu);
                     #endregion
 
@@ -656,7 +656,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                     rtnHtbTimeTable.Add("TimeTableList", htbTimeTable);
                     // The bare DataTable is stored; the DataSet in htbSyumokuBetsu is not
                     // returned.
-                    rtnHtbTimeTable.Add("SyumokuBetsuList", dstSyu);
+                    rtnHtbTimeTable.Add("SyumokuBetsuList", syumokuBetsuWorkDtb);
                     rtnHtbTimeTable.Add("TimeraceFlg", strTimeraceFlg);
                     rtnHtbTimeTable.Add("KonseiFlg", strKonseiFlg);
                     rtnHtbTimeTable.Add("TaikouFlg", strTaikouFlg);

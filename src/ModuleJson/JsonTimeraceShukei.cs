@@ -211,18 +211,18 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         string strStatus = "";
 
                         //集計済み判断
-                        SqlCommand objCommandKyogiOmit = objConn.CreateCommand();
-                        objCommandKyogiOmit.CommandType = CommandType.StoredProcedure;
-                        objCommandKyogiOmit.CommandText = "TimeraceSyukeiCount";
-                        objCommandKyogiOmit.Parameters.AddWithValue("@TAIKAINO", p_TaikaiInfo.GetPTaikaino());
-                        objCommandKyogiOmit.Parameters.AddWithValue("@KYOGINO", row["KYOGINO"].ToString());
-                        DataTable dtbKyogiOmit = new DataTable();
-                        SqlDataAdapter objAdapterKyogiOmit = new SqlDataAdapter(objCommandKyogiOmit);
-                        objAdapterKyogiOmit.Fill(dtbKyogiOmit);
+                        SqlCommand objCommandSyukeiCount = objConn.CreateCommand();
+                        objCommandSyukeiCount.CommandType = CommandType.StoredProcedure;
+                        objCommandSyukeiCount.CommandText = "TimeraceSyukeiCount";
+                        objCommandSyukeiCount.Parameters.AddWithValue("@TAIKAINO", p_TaikaiInfo.GetPTaikaino());
+                        objCommandSyukeiCount.Parameters.AddWithValue("@KYOGINO", row["KYOGINO"].ToString());
+                        DataTable dtbSyukeiCount = new DataTable();
+                        SqlDataAdapter objAdapterSyukeiCount = new SqlDataAdapter(objCommandSyukeiCount);
+                        objAdapterSyukeiCount.Fill(dtbSyukeiCount);
 
                         // A positive count means the event has been tallied. An empty result
                         // counts as not tallied.
-                        if (dtbKyogiOmit.Rows.Count > 0 && int.Parse(dtbKyogiOmit.Rows[0]["cnt"].ToString()) > 0)
+                        if (dtbSyukeiCount.Rows.Count > 0 && int.Parse(dtbSyukeiCount.Rows[0]["cnt"].ToString()) > 0)
                         {
                             strStatus = "集計済";
                         }

@@ -30,7 +30,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
         public void OutputJson(TaikaiInfo p_TaikaiInfo, CommentInfo p_CommentInfo, String p_strDetails, Boolean p_bolForcedFlg = false)
         {
             String strDirPath;
-            String strFileName;
+            String strFilePrefix;
 
             try
             {
@@ -193,11 +193,11 @@ namespace DRANERIO.DRANERIO.ModuleJson
                     // timeraceshukei/details/, and the template HTML is copied beside it with the
                     // same prefix; p_bolForcedFlg is passed to both calls.
                     strDirPath = "timeraceshukei/details/";
-                    strFileName = p_strDetails + "_";
-                    ComFunc.OutputJson(htbJson, strDirPath, strFileName + "TimeraceTeamListA.json", p_bolForcedFlg);
+                    strFilePrefix = p_strDetails + "_";
+                    ComFunc.OutputJson(htbJson, strDirPath, strFilePrefix + "TimeraceTeamListA.json", p_bolForcedFlg);
                     ComFunc.FileCopy(
                         ComDef.CNST_PATH_BASE_HTML + "TimeraceShukei/TimeraceTeamListA.html", 
-                        ComFunc.GetPathSHtml() + strDirPath + strFileName + "TimeraceTeamListA.html", 
+                        ComFunc.GetPathSHtml() + strDirPath + strFilePrefix + "TimeraceTeamListA.html", 
                         p_bolForcedFlg);
 
                 }

@@ -40,12 +40,12 @@ namespace DRANERIO.DRANERIO.ModuleJson
             // per relay team, with its member table nested inside, and the joined comment legend.
             try
             {
-                //出力用のHastable
+                //出力用のHashtable
                 Hashtable htbJson = new Hashtable();
 
-                //htbOutputJsonの作成
+                //htbJsonの作成
                 //詳細を"-"で分割し、第2要素以降を競技No、サブNo、ラウンドNo、種目区分、記録区分とする。
-                string[] array_Details = p_strDetails.Split(('-'));
+                string[] array_Details = p_strDetails.Split('-');
                 // p_strDetails must have at least six '-'-separated parts: meet, event, sub,
                 // round, discipline class and record class. With fewer parts, these indexes throw.
                 string KyogiNo = array_Details[1];
@@ -109,7 +109,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         string vwJyuni = "";
                         // An open (OP) entry shows OP for both rank and finish order even if it
                         // did not start or was disqualified. Its time follows the DNS/DNF/DQ rule
-                        // at line 777 on its own.
+                        // in the 記録 block below on its own.
                         if (String.Equals(row_TimeraceTeamListData["OPENFLG"].ToString(), "1"))
                         {
                             vwJyuni = "OP";
@@ -139,20 +139,20 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         }
 
                         // 着順
-                        string vwJyuniT = "";
+                        string vwChakujyun = "";
                         if (String.Equals(row_TimeraceTeamListData["OPENFLG"].ToString(), "1"))
                         {
-                            vwJyuniT = "OP";
+                            vwChakujyun = "OP";
                         }
                         else if (String.Equals(row_TimeraceTeamListData["SYUKKETU"].ToString(), "2")
                             || row_TimeraceTeamListData["RCOMMENT"].ToString().IndexOf("DNF") >= 0
                             || row_TimeraceTeamListData["RCOMMENT"].ToString().IndexOf("DQ") >= 0)
                         {
-                            vwJyuniT = "";
+                            vwChakujyun = "";
                         }
                         else
                         {
-                            vwJyuniT = row_TimeraceTeamListData["PREJYUNI"].ToString();
+                            vwChakujyun = row_TimeraceTeamListData["PREJYUNI"].ToString();
                         }
                         
                         //DNSフラグ
@@ -174,14 +174,14 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         newRow_TimeraceTeamList["Comment"] = row_TimeraceTeamListData["RCOMMENT"].ToString();
                         newRow_TimeraceTeamList["Kumi"] = row_TimeraceTeamListData["KUMINO"].ToString();
                         newRow_TimeraceTeamList["Lane"] = row_TimeraceTeamListData["LANE"].ToString();
-                        newRow_TimeraceTeamList["Chakujyun"] = vwJyuniT;
+                        newRow_TimeraceTeamList["Chakujyun"] = vwChakujyun;
                         newRow_TimeraceTeamList["DnsFlg"] = chkDns;
                         table_TimeraceTeamList.Rows.Add(newRow_TimeraceTeamList);
 
                         //キャッシュに追加する
                         if (!String.IsNullOrEmpty(row_TimeraceTeamListData["RCOMMENT"].ToString()))
                         {
-                            string[] comments = row_TimeraceTeamListData["RCOMMENT"].ToString().Split((','));
+                            string[] comments = row_TimeraceTeamListData["RCOMMENT"].ToString().Split(',');
                             for (int lngComment = 0; lngComment < comments.Length; lngComment++)
                             {
                                 // A comment name missing from CommentInfo gets no explanation.
@@ -273,12 +273,12 @@ namespace DRANERIO.DRANERIO.ModuleJson
                 string strDir = "timeraceshukei/details/";
                 // Example: Details "12-3-0-1-2-1" gives "12-3-0-1-2-1_TimeraceTeamListB.json"
                 // under timeraceshukei/details/.
-                string strFilePath = p_strDetails + "_";
-                Module.ComFunc.OutputJson(htbJson, strDir, strFilePath + "TimeraceTeamListB.json", p_bolForcedFlg);
+                string strFilePrefix = p_strDetails + "_";
+                Module.ComFunc.OutputJson(htbJson, strDir, strFilePrefix + "TimeraceTeamListB.json", p_bolForcedFlg);
 
                 // レイアウトファイルをコピー
                 Module.ComFunc.FileCopy(Module.ComDef.CNST_PATH_BASE_HTML + "TimeraceShukei/TimeraceTeamListB.html",
-                                        Module.ComFunc.GetPathSHtml() + strDir + strFilePath + "TimeraceTeamListB.html", p_bolForcedFlg);
+                                        Module.ComFunc.GetPathSHtml() + strDir + strFilePrefix + "TimeraceTeamListB.html", p_bolForcedFlg);
             }
             catch (Exception exc)
             {
