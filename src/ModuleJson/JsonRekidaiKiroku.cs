@@ -64,8 +64,8 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         // most recently created table.
                         foreach(DataRow row in dtb.Rows)
                         {
-                            string strSenshu = row["KYOGINO"] + "-" + row["SABUNO"];
-                            if (!htbRekidaiKirokuList.ContainsKey(strSenshu))
+                            string strKey = row["KYOGINO"] + "-" + row["SABUNO"];
+                            if (!htbRekidaiKirokuList.ContainsKey(strKey))
                             {
                                 //親DataTable編集開始
                                 dtbKyogi = new DataTable();
@@ -76,7 +76,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 dtbKyogi.Columns.Add("Hizuke", typeof(string));
                                 dtbKyogi.Columns.Add("ShubetsuMei", typeof(string));
 
-                                htbRekidaiKirokuList.Add(strSenshu, dtbKyogi);
+                                htbRekidaiKirokuList.Add(strKey, dtbKyogi);
                                 //親DataTable編集終了
                             }
 

@@ -68,8 +68,8 @@ namespace DRANERIO.DRANERIO.ModuleJson
                         foreach(DataRow row in dtb.Rows)
                         {
                             // Key example: event 12, sub-number 3 gives "12-3".
-                            string strSenshu = row["KYOGINO"] + "-" + row["SABUNO"];
-                            if (!htbRekidaiKirokuList.ContainsKey(strSenshu))
+                            string strKey = row["KYOGINO"] + "-" + row["SABUNO"];
+                            if (!htbRekidaiKirokuList.ContainsKey(strKey))
                             {
                                 //親DataTable編集開始
                                 dtbKyogi = new DataTable();
@@ -81,7 +81,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 dtbKyogi.Columns.Add("Details", typeof(DataTable));
                                 dtbKyogi.Columns.Add("ShubetsuMei", typeof(string));
 
-                                htbRekidaiKirokuList.Add(strSenshu, dtbKyogi);
+                                htbRekidaiKirokuList.Add(strKey, dtbKyogi);
                                 //親DataTable編集終了
                             }
 

@@ -95,9 +95,9 @@ namespace DRANERIO.DRANERIO.ModuleJson
                             // "12-3". Rows of a group are assumed to come together: dtb is only
                             // replaced when a new key appears, so a key that comes back later
                             // would add its rows to the most recent table instead.
-                            string strWk = dr[ "KYOGINO" ] + "-" + dr[ "SABUNO" ];
+                            string strKey = dr[ "KYOGINO" ] + "-" + dr[ "SABUNO" ];
 
-                            if( !htbRekidaiKirokuList.ContainsKey( strWk ) )
+                            if( !htbRekidaiKirokuList.ContainsKey( strKey ) )
                             {
                                 dtb = new DataTable();
                                 dtb.Columns.Add( "Shubetsu"   , typeof( string ) );
@@ -111,7 +111,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                                 // JSON shape stays the same.
                                 htb.Add( "KyogiMei"  , null );
                                 htb.Add( "KirokuList", dtb );
-                                htbRekidaiKirokuList.Add( strWk, htb );
+                                htbRekidaiKirokuList.Add( strKey, htb );
                             }
                             DataRow newRow = dtb.NewRow();
 

@@ -91,7 +91,7 @@ namespace DRANERIO.DRANERIO.ModuleJson
                     Hashtable htbTimeTable = this.GetData(p_TaikaiInfo);
                     
                     // ラベルの出力ファイルを『タイムテーブル』にセット
-                    p_pgbOutputFileTask.Invoke(("『タイムテーブル』出力中"));
+                    p_pgbOutputFileTask.Invoke("『タイムテーブル』出力中");
 
                     // プログレスバーの最後を100とした40%
                     try
